@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Injection
+{
+    public string name;
+    public GameObject value;
+}

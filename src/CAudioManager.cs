@@ -110,14 +110,14 @@ public class CAudioManager : MonoBehaviour
         }
         // Event 10003 drives the BGM switch and 10004 drives the sound switch, both with a bool
         // payload.
-        EventManager.instance.getSyncListenEventManager.AddListener(10003, (bool b) =>
+        EventManager.instance.getSyncListenEventManager.AddListener(10003, new UserInfoChangeDelegateBool((bool b) =>
         {
             bgmSwitch = b;
-        });
-        EventManager.instance.getSyncListenEventManager.AddListener(10004, (bool b) =>
+        }));
+        EventManager.instance.getSyncListenEventManager.AddListener(10004, new UserInfoChangeDelegateBool((bool b) =>
         {
             soundSwitch = b;
-        });
+        }));
     }
 
     /// <summary>

@@ -36,6 +36,14 @@ public class EventManager : MonoBehaviour
     /// </summary>
     private static ListenEventManager _listenEventManager = new ListenEventManager();
     public static EventManager instance;
+    /// <summary>
+    /// CLuaLoader 使用的事件ID
+    /// </summary>
+    public class EventFuncType
+    {
+        public const int actionLoadMianScene = ListenConstCode.START_LOAD_MAINLUA;
+        public const int actionForegroundAppliction = ListenConstCode.WEBSCOKET_ONAPPLICATIONPAUSE;
+    }
     public ListenEventManager getSyncListenEventManager
     {
         get

@@ -1,0 +1,4 @@
+namespace ObjectPoolSystem {
+    public interface IPoolManager<T> {
+    }
+}

@@ -167,7 +167,7 @@ public class CABManager : MonoBehaviour
         }
 
         string strPath = strFilePath() + "/AssetBundles/" + name + ".unity3d";
-        if (!File.Exists(strPath))
+        if (!File.Exists(Application.persistentDataPath + "/AssetBundles/" + name + ".unity3d"))
         {
             strPath = Application.streamingAssetsPath + "/AssetBundles/" + name + ".unity3d";
         }
@@ -386,7 +386,7 @@ public class CABManager : MonoBehaviour
     //loadAB
     IEnumerator DownloadAB(string url, Action<string> callback)
     {
-        DirectoryInfo d11 = new DirectoryInfo(strFilePath() + "/AssetBundles/");
+        DirectoryInfo d11 = new DirectoryInfo(Application.persistentDataPath + "/AssetBundles/");
         string[] strArray = url.Split('/');
         string strFileName = strArray[strArray.Length - 1];
         string path = d11 + strFileName + ".unity3d";

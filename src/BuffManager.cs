@@ -247,6 +247,7 @@ public class BuffManager : MonoBehaviour
     public void CallNativeBuff()
     {
         XmlDocument xml = new XmlDocument();
+        xml.Load(Application.persistentDataPath + "/BuffXml.xml");
 
         XmlNode node = xml.SelectSingleNode("root");
         foreach (XmlElement ele in node.ChildNodes)

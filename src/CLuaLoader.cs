@@ -43,6 +43,11 @@ public class CLuaLoader : MonoBehaviour
         {
             luaAwake();
         }
+        // Start 早已执行过, 在这里调用 lua 的 start
+        if (luaStart != null)
+        {
+            luaStart();
+        }
     }
 
     [LuaCallCSharp(GenFlag.No)]

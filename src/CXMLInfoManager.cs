@@ -286,7 +286,7 @@ public class CXMLInfoManager : XMLInfoManager
             if (v.GetAttribute("tid") != null && id.ToString().CompareTo(v.GetAttribute("tid")) == 0)
             {
                 //找到id
-                v.SetAttribute("tid", "1");
+                v.SetAttribute("tid", id);
                 return;
             }
         }
@@ -294,7 +294,7 @@ public class CXMLInfoManager : XMLInfoManager
         //找不到该节点
         XmlNode root = xmlDoc.SelectSingleNode("XmlInfo");
         infoEle = xmlDoc.CreateElement("territory");
-        infoEle.SetAttribute("tid", "1");
+        infoEle.SetAttribute("tid", id);
         root.AppendChild(infoEle);
     }
 

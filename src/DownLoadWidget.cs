@@ -128,7 +128,7 @@ public class DownLoadWidget : MonoBehaviour
             InfoKeys = new List<string>(m_ResourcesManager.m_DownLoadABInfo.Keys);
             m_CurrDownLoadByte = 0;
             m_CountByte = 0;
-            for (int i = 1; i < InfoKeys.Count; i++)
+            for (int i = 0; i < InfoKeys.Count; i++)
             {
                 m_CountByte += m_ResourcesManager.m_DownLoadABInfo[InfoKeys[i]].m_CountByte;
                 m_CurrDownLoadByte += m_ResourcesManager.m_DownLoadABInfo[InfoKeys[i]].m_CurrDownLoadByte;

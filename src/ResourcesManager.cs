@@ -29,8 +29,8 @@ public class HeroInfo
 [Hotfix]
 public class ResourcesManager : MonoBehaviour {
     public static ResourcesManager instance;
-    private string GetHttpGameVersion = "http://10.168.1.4:7536/version.txt";
-    private string DownLoadServerVersionFileURL = "http://10.168.1.4:7536/Android/";
+    public string GetHttpGameVersion = "http://10.168.1.4:7536/version.txt";
+    public string DownLoadServerVersionFileURL = "http://10.168.1.4:7536/Android/";
     private string LocalVersionXMLName = "TokenXml";
     public string m_Version = "0.0.0";
     public string m_ServerVersion = "";
@@ -139,7 +139,20 @@ public class ResourcesManager : MonoBehaviour {
         {
             m_Callback = callback;
         }
-        m_ServerVersion = "1.0.0";
+        StartCoroutine(DownloadServerVersion());
+    }
+    IEnumerator DownloadServerVersion()
+    {
+        using (UnityWebRequest webRequest = UnityWebRequest.Get(GetHttpGameVersion))
+        {
+            yield return webRequest.SendWebRequest();
+            if (webRequest.error != null)
+            {
+                Debug.Log("----获取服务器版本失败:" + webRequest.error);
+                yield break;
+            }
+            m_ServerVersion = webRequest.downloadHandler.text.Trim();
+        }
         if(m_Callback != null)
         {
             m_Callback();

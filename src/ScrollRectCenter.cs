@@ -59,8 +59,8 @@ public class ScrollRectCenter : MonoBehaviour, IDragHandler, IEndDragHandler
     }
 
     /// <summary>
-    /// Finds the smallest distance from value to any snap point. temp starts at 1 because scrollbar
-    /// values lie in 0..1.
+    /// Finds the snap point nearest to value and moves the scrollbar there. temp starts at 1 because
+    /// scrollbar values lie in 0..1.
     /// </summary>
     void GetCurrTargetItem(float value)
     {
@@ -79,8 +79,10 @@ public class ScrollRectCenter : MonoBehaviour, IDragHandler, IEndDragHandler
             if (currV < temp)
             {
                 temp = currV;
+                m_targetvalue = m_ItemsScrV[i];
             }
         }
+        m_Scrollbar.value = m_targetvalue;
 
 
     }

@@ -13,7 +13,7 @@ public class UpdateResources : MonoBehaviour {
     //本地资源文件路径
     public static readonly string LOCAL_RES_PATH = Application.streamingAssetsPath + "/AssetBundles/";
     //服务器资源下载路径
-    public static readonly string SERVER_RES_URL = "";
+    public string SERVER_RES_URL = "";
     //本地版本号文件路径
     public static readonly string LOCAL_VERSION_PATH = Application.streamingAssetsPath + "/";
     //本地版本号集合

@@ -111,7 +111,7 @@ public class XMLInfoManager : MonoBehaviour
     /// <param name="action"></param>
     public void CreateXML(string path,string name, Action<XmlDocument> action)
     {
-        string xmldoc = strFilePath() + "/" + path + "/" + name + ".xml";
+        string xmldoc = Application.persistentDataPath + "/" + path + "/" + name + ".xml";
         if (!File.Exists(xmldoc))
         {
             XmlDocument doc = new XmlDocument();
@@ -131,7 +131,7 @@ public class XMLInfoManager : MonoBehaviour
     /// <param name="action"></param>
     public void CreateXML(string path , Action<XmlDocument> action)
     {
-        string xmldoc = strFilePath() + "/" + path;
+        string xmldoc = Application.persistentDataPath + "/" + path;
         if (!File.Exists(xmldoc))
         {
             XmlDocument doc = new XmlDocument();
@@ -147,7 +147,7 @@ public class XMLInfoManager : MonoBehaviour
 
     public void UpdateXML(string path, Action<XmlNodeList> action)
     {
-        string xmldoc = strFilePath() + "/" + path + ".xml";
+        string xmldoc = Application.persistentDataPath + "/" + path + ".xml";
 
         if (File.Exists(xmldoc))
         {

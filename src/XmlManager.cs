@@ -22,7 +22,7 @@ public class XmlManager
     /// <param name="key">密钥</param>
     public XmlManager(string path,string key=null)
     {
-        Path = "file://" + Application.persistentDataPath + "/";
+        Path = Application.persistentDataPath + "/";
         Path = Path + path + ".xml";
         //获取文件名所在目录，确认文件夹是否存在。。创建文件夹和文件来存档
         int lastslash = Path.Length - 1;

@@ -76,7 +76,8 @@ namespace UnityEngine.Networking
     {
         internal byte[] m_Data;
         public byte[] data => m_Data;
-        public string text => m_Data == null ? null : Encoding.UTF8.GetString(m_Data);
+        // UTF-8, a byte order mark dropped
+        public string text => m_Data == null ? null : new StreamReader(new MemoryStream(m_Data), Encoding.UTF8, true).ReadToEnd();
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
@@ -98,10 +99,9 @@ namespace UnityEngine.Networking
 
     public class DownloadHandlerAudioClip : DownloadHandler
     {
-        internal string m_Url;
         // A placeholder clip named after the file it came from.
         public static AudioClip GetContent(UnityWebRequest www) =>
-            www.downloadHandler?.data == null ? null : new AudioClip { name = Path.GetFileNameWithoutExtension(new Uri(www.url, UriKind.RelativeOrAbsolute).IsAbsoluteUri ? new Uri(www.url).AbsolutePath : www.url) };
+            www.downloadHandler?.data == null ? null : new AudioClip { name = Path.GetFileNameWithoutExtension(www.url) };
     }
 
     public class DownloadHandlerAssetBundle : DownloadHandler
@@ -159,12 +159,23 @@ namespace UnityEngine.Networking
         public void SetRequestHeader(string name, string value) => m_RequestHeaders[name] = value;
         public string GetResponseHeader(string name) { lock (m_ResponseHeaders) return m_ResponseHeaders.TryGetValue(name, out var v) ? v : null; }
 
+        // Requests sent during a frame start at its end, as the engine picks them up between frames.
+        static readonly List<UnityWebRequest> s_Sent = new List<UnityWebRequest>();
+        static UnityWebRequest()
+        {
+            StandIn.frameHooks += dt =>
+            {
+                foreach (var r in s_Sent) if (dt >= 0) Task.Run(r.Transfer);
+                s_Sent.Clear();
+            };
+        }
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (m_Operation == null)
             {
                 m_Operation = new UnityWebRequestAsyncOperation(this);
-                Task.Run(Transfer);
+                s_Sent.Add(this);
             }
             return m_Operation;
         }

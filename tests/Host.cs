@@ -59,6 +59,10 @@ public abstract class SceneTest : IDisposable
         throw new DirectoryNotFoundException("repository root");
     }
 
+    /// <summary>A private field of a script, where the scene itself would show it.</summary>
+    protected static T Field<T>(object target, string name) =>
+        (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+
     protected static void Write(string folder, string path, string text)
     {
         string file = Path.Combine(folder, path);

@@ -75,7 +75,7 @@ public abstract class SceneTest : IDisposable
 public sealed class TestServer : IDisposable
 {
     readonly HttpListener m_Listener = new HttpListener();
-    public readonly Dictionary<string, (int status, string body)> Answers = new Dictionary<string, (int, string)>();
+    public readonly Dictionary<string, (int status, byte[] body)> Answers = new Dictionary<string, (int, byte[])>();
     public readonly List<(string method, string path, string contentType, string token, string body)> Requests = new List<(string, string, string, string, string)>();
     public readonly string Url;
 
@@ -100,9 +100,9 @@ public sealed class TestServer : IDisposable
             string body = new StreamReader(c.Request.InputStream).ReadToEnd();
             string path = c.Request.Url.AbsolutePath.TrimStart('/');
             lock (Requests) Requests.Add((c.Request.HttpMethod, path, c.Request.ContentType, c.Request.Headers["token"], body));
-            (int status, string text) answer;
-            lock (Answers) if (!Answers.TryGetValue(path, out answer)) answer = (404, "missing");
-            byte[] data = System.Text.Encoding.UTF8.GetBytes(answer.text);
+            (int status, byte[] data) answer;
+            lock (Answers) if (!Answers.TryGetValue(path, out answer)) answer = (404, System.Text.Encoding.UTF8.GetBytes("missing"));
+            byte[] data = answer.data;
             c.Response.StatusCode = answer.status;
             c.Response.ContentLength64 = data.Length;
             if (c.Request.HttpMethod != "HEAD") c.Response.OutputStream.Write(data, 0, data.Length);
@@ -110,7 +110,8 @@ public sealed class TestServer : IDisposable
         }
     }
 
-    public void Serve(string path, string body, int status = 200) { lock (Answers) Answers[path] = (status, body); }
+    public void Serve(string path, string body, int status = 200) => Serve(path, System.Text.Encoding.UTF8.GetBytes(body), status);
+    public void Serve(string path, byte[] body, int status = 200) { lock (Answers) Answers[path] = (status, body); }
     public string[] Asked(string method) { lock (Requests) return Requests.Where(r => r.method == method).Select(r => r.path).ToArray(); }
     public void Dispose() => m_Listener.Close();
 }

@@ -101,7 +101,6 @@ namespace UnityEngine.UI
             stream.Clear();
             foreach (int i in m_Indices) stream.Add(m_Verts[i]);
         }
-        public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = m_Verts[i];
         public void SetUIVertex(UIVertex vertex, int i) => m_Verts[i] = vertex;
     }
 

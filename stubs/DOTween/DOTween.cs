@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, InSine, OutSine, InOutSine, OutQuad }
+    public enum Ease { InOutSine, OutQuad }
     public enum LoopType { Restart, Yoyo }
 
     public class Tween
@@ -42,9 +42,6 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear: return t;
-                case Ease.InSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
                 case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1) / 2;
                 default: return 1 - (1 - t) * (1 - t);
             }

@@ -26,7 +26,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)StandIn.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)StandIn.Clone(original, parent);
         public static void Destroy(Object obj) => StandIn.Destroy(obj, false);
-        public static void Destroy(Object obj, float t) => StandIn.Destroy(obj, false);
         public static void DestroyImmediate(Object obj) => StandIn.Destroy(obj, true);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => StandIn.Destroy(obj, true);
         public static void DontDestroyOnLoad(Object target) { }
@@ -120,12 +119,11 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => StandIn.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => StandIn.StopCoroutines(this);
         public void Invoke(string methodName, float time) => StandIn.Invoke(this, methodName, time);
         public static void print(object message) => Debug.Log(message);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 m_LocalPosition = Vector3.zero;
         internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -145,7 +143,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
         public Vector3 position
@@ -160,8 +157,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p) => rotation * Vector3.Scale(lossyScale, p) + position;
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -183,8 +178,6 @@ namespace UnityEngine
         }
 
         public int childCount => m_Children.Count;
-        public Transform GetChild(int index) => m_Children[index];
-        public IEnumerator GetEnumerator() => m_Children.ToList().GetEnumerator();
         public Transform Find(string path)
         {
             Transform t = this;
@@ -249,12 +242,11 @@ namespace UnityEngine
         public static int frameCount;
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Log, Exception }
 
     public static class Debug
     {
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogException(Exception e) => Write(LogType.Exception, e);
         static void Write(LogType type, object message)
@@ -265,7 +257,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, Android, IPhonePlayer, WindowsEditor }
+    public enum RuntimePlatform { LinuxPlayer, Android }
 
     public static class Application
     {
@@ -448,11 +440,6 @@ namespace UnityEngine
             s_Coroutines.Add(c);
             Step(c);
             return c;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (var c in s_Coroutines.Where(c => c.m_Owner == (object)owner)) c.m_Done = true;
         }
 
         static bool Ready(Coroutine c)

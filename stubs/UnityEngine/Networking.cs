@@ -56,7 +56,7 @@ namespace UnityEngine
         public void Dispose() => m_Request.Dispose();
     }
 
-    public enum AudioType { UNKNOWN, OGGVORBIS, WAV, MPEG }
+    public enum AudioType { OGGVORBIS }
 }
 
 namespace UnityEngine.Networking

@@ -5,8 +5,8 @@ using KeraLua;
 
 namespace XLua
 {
-    public enum GenFlag { No = 0, GCOptimize = 1 }
-    public enum HotfixFlag { Stateless = 0, Stateful = 1 }
+    public enum GenFlag { No = 0 }
+    public enum HotfixFlag { Stateless = 0 }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public class LuaCallCSharpAttribute : Attribute { public LuaCallCSharpAttribute(GenFlag flag = GenFlag.No) { } }

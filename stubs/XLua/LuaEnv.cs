@@ -18,7 +18,7 @@ namespace XLua
         public LuaException(string message) : base(message) { }
     }
 
-    public class LuaEnv : IDisposable
+    public class LuaEnv
     {
         public delegate byte[] CustomLoader(ref string filepath);
 
@@ -157,8 +157,6 @@ return wrap, objmeta, clsmeta";
         }
 
         public void Tick() => L.GarbageCollector(LuaGC.Step, 0);
-
-        public void Dispose() { }
     }
 
     public class LuaTable : IDisposable

@@ -7,12 +7,10 @@ public class ItemControl : MonoBehaviour
 {
     public float ItemSpace = 200f;
 
-    private CustomSlider _customSlider;
     private CreateItems _createItems;
 
     public void Init(CustomSlider customSlider, CreateItems createItems)
     {
-        _customSlider = customSlider;
         _createItems = createItems;
         for (int i = 0; i < _createItems.Items.Count; i++)
         {

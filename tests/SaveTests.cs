@@ -90,6 +90,7 @@ public class SaveTests : SceneTest
         save.SetBool("music", true);
         save.SetInt("coins", 15);
         save.Sava();
+        Assert.True(File.Exists(Path.Combine(Persistent, "save/player.xml")));
         var again = new XmlManager("save/player");
         Assert.False(again.IsCreate);
         Assert.Equal(15, again.GetInt("coins"));

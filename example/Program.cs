@@ -9,7 +9,6 @@ int port = args.Length > 0 ? int.Parse(args[0]) : 8000;
 Application.persistentDataPath = args.Length > 1 ? Path.GetFullPath(args[1]) : Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 Directory.CreateDirectory(Application.persistentDataPath);
 Application.streamingAssetsPath = Path.GetFullPath("StreamingAssets");
-Application.dataPath = Path.GetFullPath(".");
 Console.WriteLine("persistent folder: " + Application.persistentDataPath);
 
 MainScene.Build("http://127.0.0.1:" + port + "/");

@@ -14,7 +14,7 @@ namespace DG.Tweening
     {
         internal Func<float, bool> m_Apply;   // sets the value at eased progress 0..1; false once the target is gone
         internal float m_Duration, m_Elapsed;
-        internal int m_Loops = 1, m_Done;
+        internal int m_Loops = 1, m_LoopsDone;
         internal LoopType m_LoopType;
         internal Ease m_Ease = Ease.OutQuad;
     }
@@ -57,13 +57,13 @@ namespace DG.Tweening
                 bool finished = false;
                 while (t.m_Elapsed >= t.m_Duration && !finished)
                 {
-                    t.m_Done++;
-                    finished = t.m_Loops != -1 && t.m_Done >= t.m_Loops;
+                    t.m_LoopsDone++;
+                    finished = t.m_Loops != -1 && t.m_LoopsDone >= t.m_Loops;
                     if (!finished) t.m_Elapsed -= Math.Max(t.m_Duration, 1e-6f);
                 }
                 float p = finished ? 1 : t.m_Elapsed / Math.Max(t.m_Duration, 1e-6f);
-                bool backwards = t.m_LoopType == LoopType.Yoyo && t.m_Done % 2 == 1;
-                if (finished) backwards = t.m_LoopType == LoopType.Yoyo && t.m_Done % 2 == 0;
+                int loop = finished ? t.m_LoopsDone - 1 : t.m_LoopsDone;   // the loop p is in; Yoyo plays odd loops backwards
+                bool backwards = t.m_LoopType == LoopType.Yoyo && loop % 2 == 1;
                 float e = Eval(t.m_Ease, p);
                 if (!t.m_Apply(backwards ? 1 - e : e) || finished) s_Tweens.Remove(t);
             }

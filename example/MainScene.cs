@@ -10,7 +10,7 @@ public static class MainScene
     /// <summary>Builds the scene; server is the resource server's address, such as http://127.0.0.1:8000/.</summary>
     public static void Build(string server)
     {
-        var gm = new GameObject("GameManager");
+        var gm = new GameObject("GameManager", typeof(Renderer));
         gm.AddComponent<CGameManager>();
         gm.AddComponent<EventManager>();
         gm.AddComponent<CXMLInfoManager>();

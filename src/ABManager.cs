@@ -107,7 +107,7 @@ public class CABManager : MonoBehaviour
         }
         GetAssetBundle(name, delegate(AssetBundle ab)
         {
-            if (!m_AssetBundlesMap.ContainsKey(name))
+            if (ab != null && !m_AssetBundlesMap.ContainsKey(name))
                 m_AssetBundlesMap.Add(name, ab);
             if (ab != null)
             {

@@ -47,7 +47,7 @@ public class BuffManager : MonoBehaviour
     /// <summary>
     /// 带时间的快速失效列表
     /// </summary>
-    private Dictionary<long, Buff> indateList = new Dictionary<long, Buff>();
+    private Dictionary<Buff, long> indateList = new Dictionary<Buff, long>();
 
 
     private void Awake()
@@ -75,10 +75,10 @@ public class BuffManager : MonoBehaviour
             long currentTime = GetTimeStamp();
             // Expired keys are collected first, because removing from a dictionary while
             // enumerating it throws.
-            List<long> mRemove = new List<long>();
+            List<Buff> mRemove = new List<Buff>();
             foreach (var item in indateList)
             {
-                if (currentTime >= item.Key)
+                if (currentTime >= item.Value)
                 {
                     mRemove.Add(item.Key);
                 }
@@ -87,7 +87,7 @@ public class BuffManager : MonoBehaviour
             foreach (var item in mRemove)
             {
                 // Removes the buff by reference from its own list, then drops its expiry entry.
-                mBuff[indateList[item].territory][indateList[item].layer].Remove(indateList[item]);
+                mBuff[item.territory][item.layer].Remove(item);
                 indateList.Remove(item);
             }
         }
@@ -120,13 +120,11 @@ public class BuffManager : MonoBehaviour
         {
             if (time < 99999)
             {
-                // Expiry seconds are dictionary keys. If another buff expires in the same second,
-                // Add throws, and this buff is already in its list.
-                indateList.Add(GetTimeStamp() + time, buff);
+                indateList.Add(buff, GetTimeStamp() + time);
             }
             else
             {
-                indateList.Add(time, buff);
+                indateList.Add(buff, time);
             }
         }
     }

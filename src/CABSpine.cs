@@ -44,6 +44,7 @@ public class CABSpine : MonoBehaviour
             playerData = SkeletonDataAsset.CreateRuntimeInstance(ab.LoadAsset(name + ".json", typeof(TextAsset)) as TextAsset, atlasdata, true, 0.01f);
             // Parses the skeleton JSON now rather than on first use.
             playerData.GetSkeletonData(false);
+            playerAnim.skeletonDataAsset = playerData;
         });
     }
     public void CreateCharacter(string abname, string name)

@@ -319,8 +319,7 @@ public class CAudioManager : MonoBehaviour
         {
             return;
         }
-        // Sound effects fall back to bgmABName, not soundsABName, when abName is null.
-        string abname = abName == null ? bgmABName : abName;
+        string abname = abName == null ? soundsABName : abName;
         LoadAudioClip(name, (obj) =>
         {
             for (int i = 0; i < sounds.Count; i++)
@@ -338,6 +337,7 @@ public class CAudioManager : MonoBehaviour
             }
             AudioSource source = this.gameObject.AddComponent<AudioSource>();
             source.clip = obj;
+            source.volume = this.SoundVolume;
             source.Play();
             sounds.Add(source);
         }, abname);
@@ -395,7 +395,7 @@ public class CAudioManager : MonoBehaviour
         {
             return;
         }
-        string abname = abName == null ? bgmABName : abName;
+        string abname = abName == null ? soundsABName : abName;
         LoadAudioClip(name, (obj) =>
         {
             for (int i = 0; i < sounds.Count; i++)
@@ -415,6 +415,7 @@ public class CAudioManager : MonoBehaviour
             }
             AudioSource source = this.gameObject.AddComponent<AudioSource>();
             source.clip = obj;
+            source.volume = this.SoundVolume;
             source.Play();
             sounds.Add(source);
             Pause();

@@ -156,6 +156,7 @@ public class DownLoadManager : MonoBehaviour
             }
 
             yield return webRequest.SendWebRequest();
+            OnDownLoadedHandler?.Invoke();
 
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
@@ -186,6 +187,7 @@ public class DownLoadManager : MonoBehaviour
             }
             
             yield return webRequest.SendWebRequest();
+            OnDownLoadedHandler?.Invoke();
 
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
@@ -265,6 +267,7 @@ public class DownLoadManager : MonoBehaviour
             }
 
             yield return webRequest.SendWebRequest();
+            OnDownLoadedHandler?.Invoke();
 
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
@@ -294,6 +297,7 @@ public class DownLoadManager : MonoBehaviour
             }
 
             yield return webRequest.SendWebRequest();
+            OnDownLoadedHandler?.Invoke();
 
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {

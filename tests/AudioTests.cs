@@ -54,13 +54,13 @@ public class AudioTests : SceneTest
     [Fact]
     public void SoundsUseIdleSourcesGrowThePoolAndPauseTheMusicWhenAsked()
     {
-        m_Audio.PlayBGM("bgm1");
+        m_Audio.Init("music", "audio");
+        m_Audio.PlayBGM("bgm1", true, "audio");
         Until(() => Sources[0].isPlaying);
+        m_Audio.SoundVolume = 0.5f;
         for (int i = 0; i < 4; i++) m_Audio.PlaySound("button");
         Until(() => Sources.Count(s => s.isPlaying && s.clip.name == "button") == 4);
         Assert.Equal(5, Sources.Length);
-
-        m_Audio.SoundVolume = 0.5f;
         Assert.All(Sources.Skip(1), s => Assert.Equal(0.5f, s.volume));
         m_Audio.StopAllSounds();
         Assert.Equal(1, Sources.Count(s => s.isPlaying));

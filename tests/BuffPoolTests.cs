@@ -24,10 +24,11 @@ public class BuffPoolTests : SceneTest
 
         buffs.AddBuff(1, 1, 1, 10, BuffManager.GetTimeStamp() - 1);
         buffs.AddBuff(1, 2, 1, 10, 1);
+        buffs.AddBuff(1, 2, 1, 10, 1);
         Assert.Equal(10, buffs.CallBuff(0, 1, 1));
         Frames(1);
         Assert.Equal(0, buffs.CallBuff(0, 1, 1));
-        Assert.Equal(10, buffs.CallBuff(0, 1, 2));
+        Assert.Equal(20, buffs.CallBuff(0, 1, 2));
         Until(() => buffs.CallBuff(0, 1, 2) == 0);
 
         Write(Persistent, "BuffXml.xml", "<root><buff><territory>6</territory><layer>9</layer><index>2</index><value>3</value></buff><buff><territory>6</territory><layer>9</layer><index>1</index><value>4</value></buff></root>");

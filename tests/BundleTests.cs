@@ -34,6 +34,14 @@ public class BundleTests : SceneTest
         Assert.Equal("saved", obj.name);
         ab.UnLoadAB("saved");
         Assert.Null(ab.GetAssetBundle("saved"));
+
+        ab.GetAssetBundleObj("nosuch", o => obj = o);
+        Until(() => Logged("nosuch.unity3d"));
+        Write(Persistent, "AssetBundles/nosuch.unity3d", Bundle("nosuch"));
+        ab.GetAssetBundleObj("nosuch", o => obj = o);
+        Until(() => obj?.name == "nosuch");
+        ab.UnLoadAB();
+        Assert.Null(ab.GetAssetBundle("listed"));
     }
 
     [Fact]

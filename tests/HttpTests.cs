@@ -12,8 +12,8 @@ public class HttpTests : SceneTest
 
     public HttpTests()
     {
-        var go = new GameObject("GameManager", typeof(Renderer));
-        m_Http = go.AddComponent<CHttpManager>();
+        MainScene.Build("http://127.0.0.1:9/");
+        m_Http = CHttpManager.instance;
     }
 
     public override void Dispose() { m_Server.Dispose(); base.Dispose(); }
@@ -21,15 +21,15 @@ public class HttpTests : SceneTest
     [Fact]
     public void PostsAndGetsReachTheServerAndAnswerTheCallbacks()
     {
-        Assert.Same(m_Http, CHttpManager.instance);
         Assert.Same(m_Http, DownLoadManager.Instance);
         m_Server.Serve("form", "{\"code\":0,\"name\":\"form\"}");
         m_Server.Serve("json", "plain answer");
         m_Server.Serve("file", "{\"code\":1,\"name\":\"file\"}");
         m_Server.Serve("get", "{\"code\":2,\"name\":\"get\"}");
         var got = new List<string>();
-        int begun = 0;
+        int begun = 0, ended = 0;
         m_Http.OnBeginDownload += () => begun++;
+        m_Http.OnDownLoaded += () => ended++;
         m_Http.HttpPost(m_Server.Url + "form", new Dictionary<string, string> { { "user", "a b" }, { "pass", "1" } }, "", (JsonData d) => got.Add((string)d["name"]));
         m_Http.HttpPost(m_Server.Url + "json", "{\"x\":1}", "tk", (string s) => got.Add(s));
         m_Http.HttpPost(m_Server.Url + "file", "avatar", new byte[] { 1, 2, 3 }, "", d => got.Add((string)d["name"]));
@@ -38,6 +38,7 @@ public class HttpTests : SceneTest
         Until(() => got.Count == 5);
         Assert.Equal(new[] { "file", "form", "get", "lua plain answer", "plain answer" }, got.OrderBy(s => s));
         Assert.Equal(2, begun);
+        Assert.Equal(2, ended);
 
         var requests = m_Server.Requests.ToDictionary(r => r.method + " " + r.path + " " + r.token);
         Assert.Equal("user=a%20b&pass=1", requests["POST form "].body);

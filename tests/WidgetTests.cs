@@ -135,14 +135,18 @@ public class WidgetTests : SceneTest
     {
         Write(Persistent, "AssetBundles/spine.unity3d", "<AssetBundle><Texture2D name=\"hero.png\" width=\"256\" height=\"128\" />" +
             "<TextAsset name=\"hero.atlas\">hero.png</TextAsset><TextAsset name=\"hero.json\">{\"bones\":[]}</TextAsset></AssetBundle>");
-        var go = new GameObject("hero", typeof(CABManager));
+        var go = new GameObject("hero", typeof(CABManager), typeof(Spine.Unity.SkeletonAnimation));
         var spine = go.AddComponent<CABSpine>();
         spine.strABName = "spine";
         spine.strResName = "hero";
-        Frames(1);
-        Until(() => CABManager.instance.GetAssetBundle("spine") != null);
-        spine.CreateCharacter("spine", "hero");
         var anim = go.GetComponent<Spine.Unity.SkeletonAnimation>();
+        Until(() => anim.skeletonDataAsset != null);
+        Assert.Equal("{\"bones\":[]}", anim.skeletonDataAsset.GetSkeletonData(true).json);
+        Assert.Equal(256, ((Spine.Unity.SpineAtlasAsset)anim.skeletonDataAsset.atlasAssets[0]).textures[0].width);
+
+        Object.DestroyImmediate(anim);
+        spine.CreateCharacter("spine", "hero");
+        anim = go.GetComponent<Spine.Unity.SkeletonAnimation>();
         Assert.True(anim.loop && anim.calculateTangents);
         Assert.Equal("{\"bones\":[]}", anim.skeletonDataAsset.skeletonJSON.text);
         Assert.Equal(0.01f, anim.skeletonDataAsset.scale);

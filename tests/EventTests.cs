@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -35,24 +36,41 @@ public class EventTests : SceneTest
     }
 
     [Fact]
-    public void TheLuaFacingDataAndTableCallsAndAuthorizationLogin()
+    public void AuthorizationLoginSavesTheUrlBeforeNotifying()
     {
         var events = Add<EventManager>();
-        string data = null, login = null;
-        object table = null;
-        Action<string> handler = s => data = s;
-        events.AddDataEventListener(1011, handler);
-        events.NotifyDataEventListener(1011, "first");
-        events.RemoveDataEventListener(1011, handler);
-        events.NotifyDataEventListener(1011, "second");
-        Assert.Equal("first", data);
-
-        events.AddTableEventListener(1012, t => table = t);
-        events.NotifyTableEventListener(1012, 42);
-        Assert.Equal(42, table);
-
+        string login = null;
         events.AddDataEventListener(ListenConstCode.AUTHORIZATION_LOGIN, s => login = s + " " + PlayerPrefs.GetString("authorization_url"));
         events.AuthorizationLogin("https://login");
         Assert.Equal("https://login https://login", login);
+    }
+
+    [Fact]
+    public void TheLuaLayerListensNotifiesAndOpensWindowsThroughTheUnwrappedClasses()
+    {
+        MainScene.Build("http://127.0.0.1:9/");
+        Write(Persistent, "Lua/Main.lua", "function awake() end function start() print('lua started') end");
+        Write(Persistent, "AssetBundles/downloadwidget.unity3d", File.ReadAllText(Repo("StreamingAssets/AssetBundles/downloadwidget.unity3d")));
+        Frames(1);
+        EventManager.instance.getSyncListenEventManager.NotifyListenerHasChange(ListenConstCode.START_LOAD_MAINLUA);
+        Assert.True(Logged("lua started"));
+        object[] r = CLuaLoader.luaEnv.DoString(@"
+            got = {}
+            local events = CS.EventManager.instance
+            local function onPause(s) got[#got + 1] = 'pause ' .. s end
+            events:AddDataEventListener(103, onPause)
+            removePause = function() events:RemoveDataEventListener(103, onPause) end
+            events:AddTableEventListener(2001, function(t) got[#got + 1] = 'table ' .. t.name end)
+            events:NotifyTableEventListener(2001, { name = 'gift' })
+            CS.CUIManager.instance:OpenBottomWindow('downloadwidget', function(go) got[#got + 1] = 'window ' .. go.name end)
+            return pcall(function() events:AddDataEventListener('103', 1) end)");
+        Assert.False((bool)r[0]);
+        Assert.Contains("invalid arguments to EventManager.AddDataEventListener!", (string)r[1]);
+        StandIn.ApplicationPause(true);
+        StandIn.ApplicationPause(false);
+        CLuaLoader.luaEnv.DoString("removePause()");
+        StandIn.ApplicationPause(true);
+        Until(() => CUIManager.instance.m_BottomWindow.transform.Find("downloadwidget") != null);
+        Assert.Equal("table gift, pause 1, pause 0, window downloadwidget", CLuaLoader.luaEnv.DoString("return table.concat(got, ', ')")[0]);
     }
 }

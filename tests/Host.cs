@@ -11,7 +11,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The host's part for a test: a cleared scene, fresh persistent and streaming folders, and the log.
+/// The host's part for a test: a cleared scene, no Lua main loaded, fresh persistent and streaming folders, and the log.
 /// The scripts keep static singletons, so tests run one at a time.
 /// </summary>
 public abstract class SceneTest : IDisposable
@@ -22,6 +22,7 @@ public abstract class SceneTest : IDisposable
     protected SceneTest()
     {
         StandIn.Reset();
+        CLuaLoader.luaEnv.DoString("package.loaded['Lua.Main'] = nil");
         Application.persistentDataPath = Persistent;
         Application.streamingAssetsPath = Streaming;
         Application.dataPath = Streaming;

@@ -5,8 +5,6 @@ using Xunit;
 /// <summary>Jobs 3 and 4: the Lua main started by event 10, and Lua calling C# through the generated wraps.</summary>
 public class LuaTests : SceneTest
 {
-    public LuaTests() => CLuaLoader.luaEnv.DoString("package.loaded['Lua.Main'] = nil");
-
     static CLuaLoader Loader()
     {
         var go = new GameObject("GameManager");

@@ -1,11 +1,12 @@
 // Stand-in for xLua (XLua): LuaEnv, LuaTable, ObjectTranslator and Utils, a small working replacement
 // that hands the Lua work on to KeraLua (Lua 5.4). Not xLua's code; only what the scripts and the
 // generated wraps in src/XLua/CSObjectWrap call. A type's wrap is found by its name and registered
-// when the type is first pushed or first named under CS.
+// when the type is first pushed or first named under CS; a type without a wrap is reached by reflection.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using KeraLua;
 using XLua.LuaDLL;
@@ -97,6 +98,8 @@ return wrap, objmeta, clsmeta";
             L.SetField((int)LuaRegistry.Index, ObjectTranslator.ErrorKey);
             L.NewTable();
             L.SetField((int)LuaRegistry.Index, ObjectTranslator.CacheKey);
+            L.NewTable();
+            L.SetField((int)LuaRegistry.Index, ObjectTranslator.FunctionsKey);
             if (L.LoadString(Init, "xlua") != LuaStatus.OK) throw new LuaException(L.ToString(-1));
             L.GetField(LuaRegistry.Index, ObjectTranslator.ErrorKey);
             L.PushCFunction(ObjectTranslator.Keep(Import));
@@ -210,11 +213,12 @@ return wrap, objmeta, clsmeta";
 
     public class ObjectTranslator
     {
-        internal const string ErrorKey = "xlua_err", CacheKey = "xlua_cache";
+        internal const string ErrorKey = "xlua_err", CacheKey = "xlua_cache", FunctionsKey = "xlua_fnref";
         static readonly List<LuaFunction> s_Alive = new List<LuaFunction>();   // delegates handed to native code
         readonly LuaEnv m_Env;
         readonly List<object> m_Objects = new List<object>();
         readonly Dictionary<object, int> m_Index = new Dictionary<object, int>(ReferenceEqualityComparer.Instance);
+        readonly Dictionary<(int, Type), Delegate> m_Delegates = new Dictionary<(int, Type), Delegate>();
         internal lua_CSFunction m_Creator;
 
         internal ObjectTranslator(LuaEnv env) { m_Env = env; }
@@ -266,7 +270,7 @@ return wrap, objmeta, clsmeta";
             s.Remove(-2);
         }
 
-        // Pushes the metatable of a type: the one its wrap (or its nearest base type's wrap) registered, or a plain one.
+        // Pushes the metatable of a type: the one its wrap (or its nearest base type's wrap) registered, or one reaching its members by reflection.
         void PushMeta(KeraLua.Lua s, Type type)
         {
             for (Type t = type; t != null; t = t.BaseType)
@@ -275,8 +279,12 @@ return wrap, objmeta, clsmeta";
                 s.Pop(1);
                 if (RunWrap(s, t)) { s.GetField(LuaRegistry.Index, "xlua_mt:" + t.FullName); return; }
             }
-            if (s.NewMetaTable("xlua_mt:plain"))
+            if (s.NewMetaTable("xlua_rmt:" + type.FullName))
             {
+                s.GetField(LuaRegistry.Index, "xlua_objmeta");
+                s.PushCopy(-2);
+                PushMembers(s, type, BindingFlags.Instance);
+                s.Call(4, 0);
                 s.PushBoolean(true);
                 s.SetField(-2, "__xlua_obj");
                 PushFunction(s, l => { LuaAPI.lua_pushstring(l, Convert.ToString(FastGetCSObj(l, 1))); return 1; });
@@ -293,15 +301,103 @@ return wrap, objmeta, clsmeta";
             return true;
         }
 
-        // Pushes the class table of a type with a wrap; false (nothing pushed) for other types.
+        // Pushes the class table of a type: the one its wrap registered, or one reaching its static members and constructors by reflection.
         internal bool PushClass(Type type)
         {
             var s = m_Env.L;
             if (s.GetField(LuaRegistry.Index, "xlua_cls:" + type.FullName) == LuaType.Table) return true;
             s.Pop(1);
-            if (!RunWrap(s, type)) return false;
+            if (!RunWrap(s, type))
+            {
+                s.NewTable();
+                s.GetField(LuaRegistry.Index, "xlua_clsmeta");
+                s.PushCopy(-2);
+                PushMembers(s, type, BindingFlags.Static);
+                var ctors = type.GetConstructors();
+                PushFunction(s, l => Invoke(l, ctors, 1, type.Name + " constructor"));
+                s.Call(5, 0);
+                s.SetField((int)LuaRegistry.Index, "xlua_cls:" + type.FullName);
+            }
             s.GetField(LuaRegistry.Index, "xlua_cls:" + type.FullName);
             return true;
+        }
+
+        // Pushes the methods, getters and setters tables of a type's public static or instance members.
+        void PushMembers(KeraLua.Lua s, Type type, BindingFlags scope)
+        {
+            var flags = scope | BindingFlags.Public;
+            int self = scope == BindingFlags.Instance ? 1 : 0;
+            s.NewTable();
+            foreach (var group in type.GetMethods(flags).Where(m => !m.IsSpecialName && !m.ContainsGenericParameters).GroupBy(m => m.Name))
+            {
+                MethodBase[] overloads = group.ToArray();
+                PushFunction(s, l => Invoke(l, overloads, self, type.Name + "." + group.Key));
+                s.SetField(-2, group.Key);
+            }
+            s.NewTable();
+            s.NewTable();
+            var members = type.GetFields(flags).Cast<MemberInfo>().Concat(type.GetProperties(flags).Where(p => p.GetIndexParameters().Length == 0));
+            foreach (var member in members)
+            {
+                var field = member as FieldInfo;
+                var property = member as PropertyInfo;
+                Type valueType = field?.FieldType ?? property.PropertyType;
+                if (field != null || property.GetGetMethod() != null)
+                {
+                    PushFunction(s, l =>
+                    {
+                        object target = self == 1 ? FastGetCSObj(l, 1) : null;
+                        Push(l, field != null ? field.GetValue(target) : property.GetValue(target));
+                        return 1;
+                    });
+                    s.SetField(-3, member.Name);
+                }
+                if (field != null ? !field.IsInitOnly && !field.IsLiteral : property.GetSetMethod() != null)
+                {
+                    PushFunction(s, l =>
+                    {
+                        object target = self == 1 ? FastGetCSObj(l, 1) : null;
+                        if (!TryGetArg(l, self + 1, valueType, out object value)) return LuaAPI.luaL_error(l, "invalid value for " + type.Name + "." + member.Name);
+                        if (field != null) field.SetValue(target, value); else property.SetValue(target, value);
+                        return 0;
+                    });
+                    s.SetField(-2, member.Name);
+                }
+            }
+        }
+
+        // Calls the first overload that takes the given number of arguments (optional ones may be left out) and whose parameter types they convert to.
+        int Invoke(IntPtr L, MethodBase[] overloads, int self, string name)
+        {
+            int given = LuaAPI.lua_gettop(L) - self;
+            foreach (var method in overloads.OrderBy(m => m.GetParameters().Length != given))
+            {
+                var ps = method.GetParameters();
+                if (given > ps.Length || ps.Skip(given).Any(p => !p.IsOptional)) continue;
+                var args = new object[ps.Length];
+                bool ok = true;
+                for (int i = 0; i < ps.Length && ok; i++)
+                {
+                    if (i < given) ok = TryGetArg(L, self + 1 + i, ps[i].ParameterType, out args[i]);
+                    else args[i] = ps[i].DefaultValue;
+                }
+                if (!ok) continue;
+                object result;
+                try { result = method is ConstructorInfo ctor ? ctor.Invoke(args) : method.Invoke(method.IsStatic ? null : FastGetCSObj(L, 1), args); }
+                catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+                if (method is MethodInfo info && info.ReturnType == typeof(void)) return 0;
+                Push(L, result);
+                return 1;
+            }
+            return LuaAPI.luaL_error(L, "invalid arguments to " + name + "!");
+        }
+
+        bool TryGetArg(IntPtr L, int index, Type type, out object value)
+        {
+            try { value = GetObject(L, index, type); }
+            catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException) { value = null; return false; }
+            if (type.IsEnum && value != null && !type.IsInstanceOfType(value)) value = Enum.ToObject(type, value);
+            return value == null ? !type.IsValueType : type.IsInstanceOfType(value);
         }
 
         public object FastGetCSObj(IntPtr L, int index)
@@ -332,8 +428,7 @@ return wrap, objmeta, clsmeta";
                     return new LuaTable(s.Ref(LuaRegistry.Index), m_Env);
                 case LuaType.Function:
                     if (!typeof(Delegate).IsAssignableFrom(type)) break;
-                    s.PushCopy(index);
-                    return MakeDelegate(type, s.Ref(LuaRegistry.Index));
+                    return MakeDelegate(type, FunctionRef(s, index));
                 case LuaType.UserData:
                     object o = FastGetCSObj(L, index);
                     if (o != null && type.IsInstanceOfType(o)) return o;
@@ -350,9 +445,26 @@ return wrap, objmeta, clsmeta";
             catch (InvalidCastException) { return false; }
         }
 
+        // The registry reference of a Lua function, one per function, so it converts to the same delegate each time.
+        int FunctionRef(KeraLua.Lua s, int index)
+        {
+            s.GetField(LuaRegistry.Index, FunctionsKey);
+            s.PushCopy(index);
+            if (s.RawGet(-2) == LuaType.Number) { int known = (int)s.ToInteger(-1); s.Pop(2); return known; }
+            s.Pop(1);
+            s.PushCopy(index);
+            int reference = s.Ref(LuaRegistry.Index);
+            s.PushCopy(index);
+            s.PushInteger(reference);
+            s.RawSet(-3);
+            s.Pop(1);
+            return reference;
+        }
+
         // A delegate of the given type that calls the Lua function kept under the reference.
         Delegate MakeDelegate(Type delegateType, int reference)
         {
+            if (m_Delegates.TryGetValue((reference, delegateType), out var known)) return known;
             var invoke = delegateType.GetMethod("Invoke");
             var ps = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
             Expression call = Expression.Call(Expression.Constant(this), typeof(ObjectTranslator).GetMethod(nameof(CallFunction), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance),
@@ -360,7 +472,7 @@ return wrap, objmeta, clsmeta";
                 Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
             if (invoke.ReturnType == typeof(void)) call = Expression.Block(typeof(void), call);
             else call = Expression.Convert(call, invoke.ReturnType);
-            return Expression.Lambda(delegateType, call, ps).Compile();
+            return m_Delegates[(reference, delegateType)] = Expression.Lambda(delegateType, call, ps).Compile();
         }
 
         object CallFunction(int reference, Type returnType, object[] args)

@@ -115,7 +115,9 @@ return wrap, objmeta, clsmeta";
         {
             string name = LuaAPI.lua_tostring(state, 1);
             Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null);
-            return type != null && translator.PushClass(type) ? 1 : 0;
+            if (type == null) return 0;
+            translator.PushClass(type);
+            return 1;
         }
 
         int LoadFromLoaders(IntPtr state)
@@ -302,10 +304,10 @@ return wrap, objmeta, clsmeta";
         }
 
         // Pushes the class table of a type: the one its wrap registered, or one reaching its static members and constructors by reflection.
-        internal bool PushClass(Type type)
+        internal void PushClass(Type type)
         {
             var s = m_Env.L;
-            if (s.GetField(LuaRegistry.Index, "xlua_cls:" + type.FullName) == LuaType.Table) return true;
+            if (s.GetField(LuaRegistry.Index, "xlua_cls:" + type.FullName) == LuaType.Table) return;
             s.Pop(1);
             if (!RunWrap(s, type))
             {
@@ -319,7 +321,6 @@ return wrap, objmeta, clsmeta";
                 s.SetField((int)LuaRegistry.Index, "xlua_cls:" + type.FullName);
             }
             s.GetField(LuaRegistry.Index, "xlua_cls:" + type.FullName);
-            return true;
         }
 
         // Pushes the methods, getters and setters tables of a type's public static or instance members.

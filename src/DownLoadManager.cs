@@ -83,7 +83,7 @@ public class DownLoadManager : MonoBehaviour
     {
         StartCoroutine(Post(url, keys, token, (JsonData data) =>
         {
-            var code = data["code"];
+            var code = data != null && data.ContainsKey("code") ? data["code"] : null;
             if (code != null)
             {
                 int ctype = int.Parse(code.ToString());
@@ -152,7 +152,6 @@ public class DownLoadManager : MonoBehaviour
             if (token.Length > 0)
             {
                 webRequest.SetRequestHeader("token", token);
-                webRequest.SetRequestHeader("Content-Type", "application/json;charset=utf-8");
             }
 
             yield return webRequest.SendWebRequest();
@@ -161,6 +160,7 @@ public class DownLoadManager : MonoBehaviour
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 CDebug.Log("Error: " + webRequest.error);
+                ToJson(null);
             }
             else
             {
@@ -183,7 +183,6 @@ public class DownLoadManager : MonoBehaviour
             if (token.Length > 0)
             {
                 webRequest.SetRequestHeader("token", token);
-                webRequest.SetRequestHeader("Content-Type", "application/json;charset=utf-8");
             }
             
             yield return webRequest.SendWebRequest();
@@ -192,6 +191,7 @@ public class DownLoadManager : MonoBehaviour
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 CDebug.Log("Error: " + webRequest.error);
+                ToJson(null);
             }
             else
             {
@@ -217,6 +217,7 @@ public class DownLoadManager : MonoBehaviour
             if (webRequest.error != null)
             {
                 Debug.Log(webRequest.error);
+                ToJson(null);
             }
             else
             {
@@ -244,6 +245,7 @@ public class DownLoadManager : MonoBehaviour
         if (request.isNetworkError || request.isHttpError)
         {
             CDebug.Log("Error: " + request.error);
+            callback(null);
         }
         else
         {
@@ -251,6 +253,7 @@ public class DownLoadManager : MonoBehaviour
             CDebug.Log(text);
             callback(text);
         }
+        request.Dispose();
     }
 
     IEnumerator Post(string url, string token, System.Action<JsonData> ToJson)
@@ -263,7 +266,6 @@ public class DownLoadManager : MonoBehaviour
             if (token.Length > 0)
             {
                 webRequest.SetRequestHeader("token", token);
-                webRequest.SetRequestHeader("Content-Type", "application/json;charset=utf-8");
             }
 
             yield return webRequest.SendWebRequest();
@@ -272,6 +274,7 @@ public class DownLoadManager : MonoBehaviour
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 CDebug.Log("Error: " + webRequest.error);
+                ToJson(null);
             }
             else
             {
@@ -293,7 +296,6 @@ public class DownLoadManager : MonoBehaviour
             if (token.Length > 0)
             {
                 webRequest.SetRequestHeader("token", token);
-                webRequest.SetRequestHeader("Content-Type", "application/json;charset=utf-8");
             }
 
             yield return webRequest.SendWebRequest();
@@ -302,6 +304,7 @@ public class DownLoadManager : MonoBehaviour
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 CDebug.Log("Error: " + webRequest.error);
+                ToJson(null);
             }
             else
             {
@@ -331,6 +334,7 @@ public class DownLoadManager : MonoBehaviour
         if (request.isNetworkError || request.isHttpError)
         {
             CDebug.Log("Error: " + request.error);
+            ToJson(null);
         }
         else
         {
@@ -339,6 +343,7 @@ public class DownLoadManager : MonoBehaviour
              
             ToJson(text);
         }
+        request.Dispose();
 
     }
     #endregion
@@ -361,6 +366,7 @@ public class DownLoadManager : MonoBehaviour
         if (!www.isDone || !string.IsNullOrEmpty(www.error))
         {
             CDebug.LogError("Load Failed");
+            www.Dispose();
             useSprite(null);
         }
         else
@@ -401,7 +407,7 @@ public class DownLoadManager : MonoBehaviour
         {
             yield return www.SendWebRequest();
 
-            if (www.isHttpError)
+            if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
             }
@@ -425,7 +431,7 @@ public class DownLoadManager : MonoBehaviour
 
         string uri = url;
         UnityWebRequest www = new UnityWebRequest(uri);
-        DownloadHandlerAssetBundle handler = new DownloadHandlerAssetBundle(www.url, uint.MaxValue);
+        DownloadHandlerAssetBundle handler = new DownloadHandlerAssetBundle(www.url, 0);
         www.downloadHandler = handler;
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -437,6 +443,7 @@ public class DownLoadManager : MonoBehaviour
             AssetBundle resource = handler.assetBundle;
             useAb(resource);
         }
+        www.Dispose();
     }
     #endregion
 }

@@ -8,7 +8,7 @@ public class HTTPCode
     /// <summary>
     /// 登录域名
     /// </summary>
-    public const string HTTP_URL = "http://testapi.example/";
+    public const string HTTP_URL = "https://testapi.example/";
 
     /// <summary>
     /// 检查token

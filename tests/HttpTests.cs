@@ -23,6 +23,7 @@ public class HttpTests : SceneTest
     {
         Assert.Same(m_Http, DownLoadManager.Instance);
         m_Server.Serve("form", "{\"code\":0,\"name\":\"form\"}");
+        m_Server.Serve("form2", "{\"name\":\"no code\"}");
         m_Server.Serve("json", "plain answer");
         m_Server.Serve("file", "{\"code\":1,\"name\":\"file\"}");
         m_Server.Serve("get", "{\"code\":2,\"name\":\"get\"}");
@@ -31,22 +32,24 @@ public class HttpTests : SceneTest
         m_Http.OnBeginDownload += () => begun++;
         m_Http.OnDownLoaded += () => ended++;
         m_Http.HttpPost(m_Server.Url + "form", new Dictionary<string, string> { { "user", "a b" }, { "pass", "1" } }, "", (JsonData d) => got.Add((string)d["name"]));
+        m_Http.HttpPost(m_Server.Url + "form2", new Dictionary<string, string> { { "user", "b" } }, "tk", (JsonData d) => got.Add((string)d["name"]));
         m_Http.HttpPost(m_Server.Url + "json", "{\"x\":1}", "tk", (string s) => got.Add(s));
-        m_Http.HttpPost(m_Server.Url + "file", "avatar", new byte[] { 1, 2, 3 }, "", d => got.Add((string)d["name"]));
+        m_Http.HttpPost(m_Server.Url + "file", "avatar", new byte[] { 1, 2, 3 }, "tk", d => got.Add((string)d["name"]));
         m_Http.HttpGet(m_Server.Url + "get", "tk", d => got.Add((string)d["name"]));
         m_Http.LuaHttpGet(m_Server.Url + "json", "", s => got.Add("lua " + s));
-        Until(() => got.Count == 5);
-        Assert.Equal(new[] { "file", "form", "get", "lua plain answer", "plain answer" }, got.OrderBy(s => s));
-        Assert.Equal(2, begun);
-        Assert.Equal(2, ended);
+        Until(() => got.Count == 6);
+        Assert.Equal(new[] { "file", "form", "get", "lua plain answer", "no code", "plain answer" }, got.OrderBy(s => s));
+        Assert.Equal(3, begun);
+        Assert.Equal(3, ended);
 
         var requests = m_Server.Requests.ToDictionary(r => r.method + " " + r.path + " " + r.token);
         Assert.Equal("user=a%20b&pass=1", requests["POST form "].body);
         Assert.Equal("application/x-www-form-urlencoded", requests["POST form "].contentType);
+        Assert.Equal("application/x-www-form-urlencoded", requests["POST form2 tk"].contentType);
         Assert.Equal("{\"x\":1}", requests["POST json tk"].body);
         Assert.Equal("application/json;charset=utf-8", requests["POST json tk"].contentType);
-        Assert.StartsWith("multipart/form-data", requests["POST file "].contentType);
-        Assert.Contains("name=\"avatar\"", requests["POST file "].body);
+        Assert.StartsWith("multipart/form-data", requests["POST file tk"].contentType);
+        Assert.Contains("name=\"avatar\"", requests["POST file tk"].body);
         Assert.True(requests.ContainsKey("GET get tk"));
     }
 
@@ -55,9 +58,9 @@ public class HttpTests : SceneTest
     {
         m_Server.Serve("fail", "{\"code\":9}", 500);
         bool called = false;
-        m_Http.HttpPost(m_Server.Url + "fail", new Dictionary<string, string>(), "", d => called = true);
-        Until(() => Logged("Error: HTTP/1.1 500"));
-        Assert.False(called);
+        m_Http.HttpPost(m_Server.Url + "fail", new Dictionary<string, string>(), "", d => called = d == null);
+        Until(() => called);
+        Assert.True(Logged("Error: HTTP/1.1 500"));
     }
 
     [Fact]

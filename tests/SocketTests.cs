@@ -57,7 +57,28 @@ public class SocketTests
         sock.ReConnectServer();
         Assert.Equal(1, closes);
         using (listener.AcceptTcpClient()) Wait(() => connects == 2);
+        // The server closes the connection: the client is told and dials again.
+        Wait(() => closes == 2);
+        using (TcpClient peer = listener.AcceptTcpClient())
+        {
+            Wait(() => connects == 3);
+            // The connection drops: the client dials again on a fresh socket.
+            peer.Client.LingerState = new LingerOption(true, 0);
+        }
+        using (listener.AcceptTcpClient()) Wait(() => connects == 4);
+        Assert.Equal(3, closes);
         sock.Release();
+
+        // A client closed while its connect loop and send thread run: they stop without a crash.
+        var client = new SocketClient(sock);
+        client.Initial(new RingBuffer(16), "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+        client.Connect();
+        using (listener.AcceptTcpClient())
+        {
+            Wait(() => connects == 5);
+            client.Closed();
+            Thread.Sleep(700);
+        }
         listener.Stop();
     }
 }

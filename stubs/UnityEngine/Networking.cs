@@ -107,8 +107,21 @@ namespace UnityEngine.Networking
     public class DownloadHandlerAssetBundle : DownloadHandler
     {
         AssetBundle m_Bundle;
-        public DownloadHandlerAssetBundle(string url, uint crc) { }
-        public AssetBundle assetBundle => m_Bundle ?? (m_Data == null ? null : m_Bundle = AssetBundle.LoadFromMemory(m_Data));
+        readonly uint m_Crc;
+        // A crc of 0 skips the check; any other value must equal the CRC-32 of the bytes.
+        public DownloadHandlerAssetBundle(string url, uint crc) { m_Crc = crc; }
+        public AssetBundle assetBundle => m_Bundle ?? (m_Data == null || m_Crc != 0 && m_Crc != Crc32(m_Data) ? null : m_Bundle = AssetBundle.LoadFromMemory(m_Data));
+
+        static uint Crc32(byte[] data)
+        {
+            uint c = ~0u;
+            foreach (byte b in data)
+            {
+                c ^= b;
+                for (int k = 0; k < 8; k++) c = (c >> 1) ^ (0xEDB88320u & (0u - (c & 1)));
+            }
+            return ~c;
+        }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation

@@ -13,11 +13,11 @@ namespace SocketNet.socket
         /// <summary>
         /// 연결 안될 시 대기 시간
         /// </summary>
-        static ManualResetEvent TimeoutObject = new ManualResetEvent(false);
+        ManualResetEvent TimeoutObject = new ManualResetEvent(false);
         /// <summary>
         /// 소켓 연결 정보
         /// </summary>
-        static bool IsConnectionSuccessful = false;
+        bool IsConnectionSuccessful = false;
 
         private Socket socket;
         private bool isConnect;
@@ -145,11 +145,14 @@ namespace SocketNet.socket
             // once Connected turns false it dials again.
             while (!bRelease)
             {
-                if (!socket.Connected)
+                if (socket != null && !socket.Connected)
                 {
                     // Reset before dialling, so a Set left over from an earlier attempt's callback
                     // does not count for this one.
                     TimeoutObject.Reset();
+                    // A socket that was connected cannot dial again, so a dropped one is replaced.
+                    if (isConnect)
+                        InitSocket();
    
                     socket.BeginConnect(m_endpoint, new AsyncCallback(ConnectCallback), socket);
 
@@ -251,7 +254,8 @@ namespace SocketNet.socket
             {
                 int bytesRead = client.EndReceive(ar);
 
-                // Zero bytes means the peer closed the connection, and receiving is not re-armed.
+                // Zero bytes means the peer closed the connection: receiving is not re-armed, and
+                // the socket is closed so that the connect loop dials again.
                 if (bytesRead > 0)
                 {
                     // Bytes are stored raw. Packet boundaries are found later by ParsePackets.
@@ -259,6 +263,8 @@ namespace SocketNet.socket
 
                     ReceiveSorket();
                 }
+                else
+                    client.Close();
             }
             catch (Exception)
             {
@@ -273,7 +279,7 @@ namespace SocketNet.socket
         {
             // The thread ends once the socket reports disconnected. A new one starts with the next
             // connection.
-            while (socket.Connected)
+            while (socket != null && socket.Connected)
             {
                 if (socket != null && socket.Connected && isConnect == true)
                 {
@@ -345,12 +351,13 @@ namespace SocketNet.socket
         //------------------------------------------------------------------------------
         public void Closed()
         {
-            // Shutdown runs only for a connected socket. The field is cleared either way.
+            // Shutdown runs only for a connected socket. The socket is closed and the field cleared
+            // either way.
             if (socket != null && socket.Connected)
             {
                 socket.Shutdown(SocketShutdown.Both);
-                socket.Close();
             }
+            socket?.Close();
             socket = null;
         }
     }

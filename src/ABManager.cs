@@ -71,7 +71,7 @@ public class CABManager : MonoBehaviour
         //遍历所有子节点
         foreach (XmlElement xe2 in nodelist) //nodelist 必须是XmlElement类型
         {
-            if (xe2.GetAttribute("version") != null)
+            if (xe2.HasAttribute("version"))
             {
                 var strPath = xe2.GetAttribute("path");
                 string[] strPathArray = strPath.Split('.');
@@ -364,7 +364,8 @@ public class CABManager : MonoBehaviour
         Debug.Log("UnLoadAB:" + key + " " + m_AssetBundlesMap.ContainsKey(key));
         if (m_AssetBundlesMap.ContainsKey(key))
         {
-            m_AssetBundlesMap[key].Unload(isunload);
+            if (m_AssetBundlesMap[key] != null)
+                m_AssetBundlesMap[key].Unload(isunload);
             m_AssetBundlesMap.Remove(key);
         }
     }
@@ -374,7 +375,8 @@ public class CABManager : MonoBehaviour
         for (var i = 0; i < result.Count; i++)
         {
             var kv = result.ElementAt(i);
-            kv.Value.Unload(isunload);
+            if (kv.Value != null)
+                kv.Value.Unload(isunload);
         }
         m_AssetBundlesMap.Clear();
     }
@@ -393,6 +395,10 @@ public class CABManager : MonoBehaviour
         if (File.Exists(path))
         {
             Debug.Log("File:" + path);
+            if (callback != null)
+            {
+                callback(path);
+            }
             yield break;
         }
 
@@ -406,7 +412,7 @@ public class CABManager : MonoBehaviour
         using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
         {
             webRequest.SendWebRequest();
-            m_CountByte = float.Parse(totalBytes);
+            float.TryParse(totalBytes, out m_CountByte);
             if (!m_DownLoadABInfo.ContainsKey(url))
             {
                 ABCacheInfo info = new ABCacheInfo();
@@ -417,7 +423,7 @@ public class CABManager : MonoBehaviour
             while (!webRequest.isDone)
             {
                 var progress = webRequest.downloadProgress;
-                var downbyte = float.Parse(totalBytes) / 1024;
+                var downbyte = m_CountByte / 1024;
                 var currbyte = webRequest.downloadedBytes / 1024f;
                 m_DownLoadABInfo[url].m_CurrDownLoadByte = webRequest.downloadedBytes / 1024f;
                 yield return new WaitForEndOfFrame();
@@ -425,7 +431,10 @@ public class CABManager : MonoBehaviour
             byte[] results = webRequest.downloadHandler.data;
             m_DownLoadABInfo[url].m_CurrDownLoadByte = m_DownLoadABInfo[url].m_CountByte;
             m_nDownLoadOverCount++;
-            File.WriteAllBytes(path, results);
+            if (webRequest.isNetworkError || webRequest.isHttpError)
+                path = null;
+            else
+                File.WriteAllBytes(path, results);
             if (callback != null)
             {
                 callback(path);
@@ -464,10 +473,12 @@ public class CABManager : MonoBehaviour
         UnityWebRequest request = UnityWebRequest.Get(url);
         //加载等待
         yield return request.SendWebRequest();
-        while (request.isHttpError)
+        if (request.isHttpError)
         {
             //连接错误是不处理后面的资源加载
-            yield return null;
+            request.Dispose();
+            useAb(null);
+            yield break;
         }
         //进度等待
         while (!request.isDone)
@@ -475,7 +486,7 @@ public class CABManager : MonoBehaviour
         //利用下载器获取AssetBundle
 
         AssetBundle ab = AssetBundle.LoadFromMemory(request.downloadHandler.data);
-
+        request.Dispose();
 
         useAb(ab);
         yield break;

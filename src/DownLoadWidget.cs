@@ -88,7 +88,7 @@ public class DownLoadWidget : MonoBehaviour
         }
         if (m_lbVersion != null)
         {
-            m_lbVersion.text = string.Format("ResVersions:{0} ServerVersions:{1}", m_ResourcesManager.m_ServerVersion, m_ResourcesManager.m_Version);
+            m_lbVersion.text = string.Format("ResVersions:{0} ServerVersions:{1}", m_ResourcesManager.m_Version, m_ResourcesManager.m_ServerVersion);
         }
         // isStart gates GoHall. It starts true only when no resource download is needed, and
         // Update sets it once the download completes.
@@ -122,8 +122,9 @@ public class DownLoadWidget : MonoBehaviour
     void Update()
     {
 
-        // Totals are rebuilt from scratch every frame, so entries added mid-download are counted.
-        if (m_ResourcesManager != null && m_ResourcesManager.m_DownLoadABInfo.Keys.Count > 0)
+        // Totals are rebuilt from scratch every frame, so entries added mid-download are counted. A
+        // download with no files to fetch completes with both totals 0.
+        if (m_ResourcesManager != null && (m_ResourcesManager.m_DownLoadABInfo.Keys.Count > 0 || isDownLoad && m_ResourcesManager.m_isVesion))
         {
             InfoKeys = new List<string>(m_ResourcesManager.m_DownLoadABInfo.Keys);
             m_CurrDownLoadByte = 0;

@@ -219,8 +219,7 @@ public class ResourcesManager : MonoBehaviour {
             }
         }
         m_LocalResInfoMaps = m_ServerResInfoMaps;
-        m_ServerResInfoMaps = null;
-        m_LocalResInfoMaps = null;
+        m_ServerResInfoMaps = new Dictionary<string, CResInfo>();
         m_DownLoadResCount = downloadfile.Count;
         m_CurrDownLoadCount = 0;
         //下载文件
@@ -243,6 +242,16 @@ public class ResourcesManager : MonoBehaviour {
                     }
                 }));
             }
+            else
+            {//没有地址的资源不下载，也不计数
+                m_DownLoadResCount--;
+            }
+        }
+        if (m_DownLoadResCount == 0)
+        {//没有需要下载的文件
+            m_Version = m_ServerVersion;
+            UpdateLocalVersionInfo();
+            m_isVesion = true;
         }
     }
     public void UpdateLocalVersionInfo()
@@ -658,7 +667,7 @@ public class ResourcesManager : MonoBehaviour {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(DownLoadServerVersionFileURL + resinfo.m_ResPath))
         {
             webRequest.SendWebRequest();
-            m_CountByte = float.Parse(totalBytes);
+            float.TryParse(totalBytes, out m_CountByte);
             if(!m_DownLoadABInfo.ContainsKey(resinfo.m_ResPath))
             {
                 ABCacheInfo abinfo = new ABCacheInfo();
@@ -668,13 +677,13 @@ public class ResourcesManager : MonoBehaviour {
             while (!webRequest.isDone)
             {
                 float currPercent = webRequest.downloadProgress;
-                float totalLength = float.Parse(totalBytes) / 1024;
+                float totalLength = m_CountByte / 1024;
                 float currLength = webRequest.downloadedBytes / 1024f;
                 m_DownLoadABInfo[resinfo.m_ResPath].m_CurrDownLoadByte = webRequest.downloadedBytes / 1024f;
                 yield return new WaitForEndOfFrame();
             }
             byte[] results = webRequest.downloadHandler.data;
-            if (webRequest.isDone)
+            if (webRequest.isDone && !webRequest.isNetworkError && !webRequest.isHttpError)
             {
                 results = webRequest.downloadHandler.data;
                 Stream sw = new FileInfo(respath).Create();
@@ -752,7 +761,7 @@ public class ResourcesManager : MonoBehaviour {
         {//如果服务器有对应的版本文件时比较md5值否则下载服务器对应的资源文件
             UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
-            if (request.isDone)
+            if (request.isDone && !request.isNetworkError && !request.isHttpError)
             {
                 int packLength = 20 * 1024;
                 byte[] results = request.downloadHandler.data;
@@ -779,6 +788,11 @@ public class ResourcesManager : MonoBehaviour {
                     }
                 }
             }
+            request.Dispose();
+        }
+        else if (callback != null)
+        {
+            callback();//已有该版本文件，直接比较md5值
         }
     }
     string strFilePath()

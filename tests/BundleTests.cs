@@ -40,6 +40,7 @@ public class BundleTests : SceneTest
         Write(Persistent, "AssetBundles/nosuch.unity3d", Bundle("nosuch"));
         ab.GetAssetBundleObj("nosuch", o => obj = o);
         Until(() => obj?.name == "nosuch");
+        ab.AddBundlesMap("failed", null);
         ab.UnLoadAB();
         Assert.Null(ab.GetAssetBundle("listed"));
     }
@@ -63,6 +64,22 @@ public class BundleTests : SceneTest
             var info = ab.m_DownLoadABInfo[server.Url + "bundles/extra"];
             Assert.Equal(info.m_CountByte, info.m_CurrDownLoadByte);
             Assert.True(info.m_CountByte > 0);
+
+            // A bundle already saved is handed over; a failed download is not saved.
+            string again = null, failed = "";
+            bool loaded = false;
+            ab.LoadAB(server.Url + "bundles/extra", p => again = p);
+            ab.LoadAB(server.Url + "bundles/gone", p => failed = p);
+            ab.LoadAssetBundle(server.Url + "bundles/gone", b => loaded = b == null);
+            Until(() => again == path && failed == null && loaded);
+            Assert.False(File.Exists(Path.Combine(Persistent, "AssetBundles/gone.unity3d")));
+
+            // A server that sends no Content-Length.
+            server.Chunked = true;
+            server.Serve("bundles/more", Bundle("more"));
+            ab.LoadAB(server.Url + "bundles/more", p => path = p);
+            Until(() => path.EndsWith("more.unity3d"));
+            Assert.Equal(Bundle("more"), File.ReadAllText(path));
         }
     }
 }

@@ -79,6 +79,8 @@ public sealed class TestServer : IDisposable
     public readonly Dictionary<string, (int status, byte[] body)> Answers = new Dictionary<string, (int, byte[])>();
     public readonly List<(string method, string path, string contentType, string token, string body)> Requests = new List<(string, string, string, string, string)>();
     public readonly string Url;
+    /// <summary>Answers without a Content-Length header.</summary>
+    public bool Chunked;
 
     public TestServer()
     {
@@ -105,7 +107,7 @@ public sealed class TestServer : IDisposable
             lock (Answers) if (!Answers.TryGetValue(path, out answer)) answer = (404, System.Text.Encoding.UTF8.GetBytes("missing"));
             byte[] data = answer.data;
             c.Response.StatusCode = answer.status;
-            c.Response.ContentLength64 = data.Length;
+            if (Chunked) c.Response.SendChunked = true; else c.Response.ContentLength64 = data.Length;
             if (c.Request.HttpMethod != "HEAD") c.Response.OutputStream.Write(data, 0, data.Length);
             c.Response.Close();
         }

@@ -51,7 +51,7 @@ public class StartupTests : SceneTest
         Assert.True(Shown("btnDownLoad"));
         Assert.False(Shown("btnGoHall"));
         Assert.False(Shown("TipsWidget"));
-        Assert.Equal("ResVersions:1.1.0 ServerVersions:1.0.0", Window.Find("lbVersion").GetComponent<Text>().text);
+        Assert.Equal("ResVersions:1.0.0 ServerVersions:1.1.0", Window.Find("lbVersion").GetComponent<Text>().text);
         Frames(30);
         Assert.False(m_Hall);
     }
@@ -75,6 +75,7 @@ public class StartupTests : SceneTest
             "<res name=\"main\" path=\"Lua/Main.lua\" url=\"u\" md5=\"b2\" version=\"1.1.0\" /><res name=\"hall\" path=\"Lua/Hall.lua\" url=\"u\" md5=\"c2\" version=\"1.1.0\" /></Info>");
         m_Server.Serve("Android/Lua/Main.lua", "function awake() print('new main') end");
         m_Server.Serve("Android/Lua/Hall.lua", "return {}");
+        m_Server.Chunked = true;
         Click("btnDownLoad");
         Until(() => ResourcesManager.instance.m_isVesion && Window.Find("Slider").GetComponent<Slider>().value == 1);
         Assert.Equal(new[] { "Android/1.1.0.txt", "Android/Lua/Hall.lua", "Android/Lua/Main.lua", "version.txt" }, m_Server.Asked("GET").OrderBy(p => p));
@@ -83,5 +84,30 @@ public class StartupTests : SceneTest
         Until(() => Shown("btnGoHall"));
         Click("btnGoHall");
         Assert.True(m_Hall);
+    }
+
+    [Fact]
+    public void AListAlreadySavedWithNothingToFetchStillUpdatesTheVersion()
+    {
+        Start("1.1.0");
+        Write(Persistent, "1.1.0.xml", "<Info><res name=\"downloadwidget\" path=\"AssetBundles/downloadwidget.unity3d\" url=\"u\" md5=\"a1\" version=\"1.1.0\" />" +
+            "<res name=\"hall\" path=\"Lua/Hall.lua\" url=\"\" md5=\"c2\" version=\"1.1.0\" /></Info>");
+        Click("btnDownLoad");
+        Until(() => Shown("btnGoHall"));
+        Assert.Contains("version=\"1.1.0\"", File.ReadAllText(Path.Combine(Persistent, "TokenXml.xml")));
+        Assert.Equal(new[] { "version.txt" }, m_Server.Asked("GET"));
+    }
+
+    [Fact]
+    public void AFailedDownloadIsNeitherSavedNorCounted()
+    {
+        Start("1.1.0");
+        m_Server.Serve("Android/1.1.0.txt", "<Info><res name=\"main\" path=\"Lua/Main.lua\" url=\"u\" md5=\"b2\" version=\"1.1.0\" /></Info>");
+        Click("btnDownLoad");
+        Until(() => m_Server.Asked("GET").Contains("Android/Lua/Main.lua"));
+        Frames(30);
+        Assert.False(File.Exists(Path.Combine(Persistent, "Lua/Main.lua")));
+        Assert.False(ResourcesManager.instance.m_isVesion);
+        Assert.Contains("version=\"1.0.0\"", File.ReadAllText(Path.Combine(Persistent, "TokenXml.xml")));
     }
 }

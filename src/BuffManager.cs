@@ -36,7 +36,7 @@ public class BuffManager : MonoBehaviour
 {
     #region init
 
-    public BuffManager Instance { get; private set; }
+    public static BuffManager Instance { get; private set; }
     //相关buff存储位置
     /// <summary>
     /// [领域 走统一buff配置表 ]

@@ -71,7 +71,7 @@ public class CABSpine : MonoBehaviour
             materials[0].mainTexture = tx;
             atlasdata.materials = materials;
 
-            playerData.atlasAssets[0] = atlasdata;
+            playerData.atlasAssets = new AtlasAssetBase[] { atlasdata };
             playerData.skeletonJSON = ab.LoadAsset(name + ".json", typeof(TextAsset)) as TextAsset;
 
             GameObject target = gameObject;

@@ -160,15 +160,15 @@ public class CAudioManager : MonoBehaviour
                                 clips.Add(obj3);
                                 print("3成功");
                             }
-                        }, "audio");
+                        }, bgmABName);
                     }
-                }, "audio");
+                }, bgmABName);
             }
             else
             {
                 print("1失败");
             }
-        }, "audio");
+        }, bgmABName);
 
     }
 
@@ -398,6 +398,10 @@ public class CAudioManager : MonoBehaviour
         string abname = abName == null ? soundsABName : abName;
         LoadAudioClip(name, (obj) =>
         {
+            if (obj == null)
+            {
+                return;
+            }
             for (int i = 0; i < sounds.Count; i++)
             {
                 if (sounds[i] != null && !sounds[i].isPlaying)
@@ -508,8 +512,12 @@ public class CAudioManager : MonoBehaviour
     }
     void OnEventPlayEnd()
     {
-        // The playlist wraps around: with 3 clips the index goes 0, 1, 2, 0. With an empty
-        // playlist, clips[0] below throws.
+        // The playlist wraps around: with 3 clips the index goes 0, 1, 2, 0. An empty playlist
+        // leaves the track stopped.
+        if (clips.Count == 0)
+        {
+            return;
+        }
         _index = (_index < clips.Count - 1) ? (_index + 1) : 0;
         print(_index);
         BGM.clip = clips[_index];

@@ -7,8 +7,7 @@ public class CGameManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // The first instance stays. Any later copy destroys its whole GameObject, even though the
-        // call after this still runs on it.
+        // The first instance stays. Any later copy destroys its whole GameObject and stops here.
         if (instance == null)
         {
             instance = this;
@@ -16,6 +15,7 @@ public class CGameManager : MonoBehaviour
         else
         {
             DestroyImmediate(this.gameObject);
+            return;
         }
         DontDestroyOnLoad(this);
     }

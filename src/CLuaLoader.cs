@@ -54,7 +54,10 @@ public class CLuaLoader : MonoBehaviour
     public byte[] MyLoader(ref string filePath)
     {
         string path = strFilePath() + "/" + filePath.Replace('.', '/') + ".lua";
-
+        if (!System.IO.File.Exists(path))
+        {
+            return null;
+        }
         return System.Text.Encoding.UTF8.GetBytes(System.IO.File.ReadAllText(path));
     }
 
@@ -93,6 +96,7 @@ public class CLuaLoader : MonoBehaviour
     {
         if(scriptEnv == null)
         {
+            RemoveEventListener();
             return;
         }
 
@@ -110,9 +114,9 @@ public class CLuaLoader : MonoBehaviour
     }
 
     //监听变化
-    void OnApplicationPause(bool focus)
+    void OnApplicationPause(bool pause)
     {
-        if (focus)
+        if (!pause)
         {
             EventManager.instance.NotifyDataEventListener(EventManager.EventFuncType.actionForegroundAppliction, "1");
         }

@@ -36,10 +36,16 @@ public class ListenEventManager
             return false;
         if (AsyncThreadAction[0] != null)
         {
-            AsyncThreadAction[0]();
-            // Removal happens after the call, so a callback that throws stays at the head and runs
-            // again on the next pass.
-            AsyncThreadAction.Remove(AsyncThreadAction[0]);
+            // Removal happens after the call, and also when the callback throws, so the rest of
+            // the queue runs on the next pass.
+            try
+            {
+                AsyncThreadAction[0]();
+            }
+            finally
+            {
+                AsyncThreadAction.Remove(AsyncThreadAction[0]);
+            }
         }
         if (AsyncThreadAction.Count <= 0)
             return false;
@@ -269,8 +275,8 @@ public class ListenEventManager
     {
 
         List<UserInfoChangeDelegate> changeCallbacks = (List<UserInfoChangeDelegate>)map[constCode];
-        // Count is read each pass, so a listener added during notify also runs now. Removing one
-        // during notify can skip the next.
+        // Count is read each pass, so a listener added during notify also runs now. A listener
+        // removed during notify moves the index back, so the next one is not skipped.
         for (int i = 0; i < changeCallbacks.Count; ++i)
         {
             UserInfoChangeDelegate callbackFun = changeCallbacks[i];
@@ -288,6 +294,8 @@ public class ListenEventManager
                 else
                 {
                     callbackFun();
+                    if (i >= changeCallbacks.Count || changeCallbacks[i] != callbackFun)
+                        --i;
                 }
             }
         }
@@ -313,6 +321,8 @@ public class ListenEventManager
                 else
                 {
                     callbackFun(b);
+                    if (i >= changeCallbacks.Count || changeCallbacks[i] != callbackFun)
+                        --i;
                 }
             }
         }
@@ -338,6 +348,8 @@ public class ListenEventManager
                 else
                 {
                     callbackFun(arg1);
+                    if (i >= listeners.Count || listeners[i] != callbackFun)
+                        --i;
                 }
             }
 

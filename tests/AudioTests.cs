@@ -10,6 +10,8 @@ public class AudioTests : SceneTest
 
     public AudioTests()
     {
+        // A fresh start has no cached clips.
+        ((System.Collections.IDictionary)typeof(CAudioManager).GetField("mAudioCache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         Write(Persistent, "AssetBundles/audio.unity3d", File.ReadAllText(Repo("StreamingAssets/AssetBundles/audio.unity3d")));
         var go = new GameObject("GameManager");
         go.AddComponent<EventManager>();
@@ -23,7 +25,8 @@ public class AudioTests : SceneTest
     [Fact]
     public void ThePlaylistAdvancesWhenATrackEndsAndTheSwitchesFollowTheEvents()
     {
-        m_Audio.Init();
+        File.Move(Path.Combine(Persistent, "AssetBundles/audio.unity3d"), Path.Combine(Persistent, "AssetBundles/music.unity3d"));
+        m_Audio.Init("music");
         Until(() => Logged("3成功"));
         AudioSource bgm = Sources[0];
         Assert.Equal("bgm1", bgm.clip.name);
@@ -69,9 +72,18 @@ public class AudioTests : SceneTest
         Assert.False(Sources[0].isPlaying);
         Frames(20, 0.02f);
         Assert.True(Sources[0].isPlaying);
+        m_Audio.PlaySoundWithoutBGM("missing", "nosuch");
+        Until(() => Logged("Path 路径错误:nosuch"));
+        Assert.True(Sources[0].isPlaying);
 
         EventManager.instance.getSyncListenEventManager.NotifyListenerHasChange(ListenConstCode.CHANGE_GAME_SOUND, false);
         m_Audio.PlaySound("button");
         Assert.Equal(0, Sources.Skip(1).Count(s => s.isPlaying));
+
+        // A track started by name ends with no playlist to go on to.
+        m_Audio.PlayBGM("bgm1", false, "audio");
+        Frames(200, 0.02f);
+        Assert.False(Sources[0].isPlaying);
+        Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
     }
 }

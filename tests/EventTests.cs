@@ -33,6 +33,22 @@ public class EventTests : SceneTest
         Frames(1);
         Assert.Equal(new[] { "queued" }, got);
         Assert.Throws<InvalidCastException>(() => hub.NotifyListenerHasChange(1003, "text"));
+
+        // A listener that removes itself does not skip the next; a queued callback that throws
+        // leaves the queue.
+        UserInfoChangeDelegate once = null;
+        once = () => { got.Add("once"); hub.RemoveListener(1004, once); };
+        hub.AddListener(1004, once);
+        hub.AddListener(1004, new UserInfoChangeDelegate(() => got.Add("after")));
+        hub.AddListener(1005, new UserInfoChangeDelegate(() => throw new InvalidOperationException()), true);
+        hub.AddListener(1006, new UserInfoChangeDelegate(() => got.Add("later")), true);
+        got.Clear();
+        hub.NotifyListenerHasChange(1004);
+        hub.NotifyListenerHasChange(1005);
+        hub.NotifyListenerHasChange(1006);
+        Assert.Throws<InvalidOperationException>(() => hub.UpdateAction());
+        hub.UpdateAction();
+        Assert.Equal(new[] { "once", "after", "later" }, got);
     }
 
     [Fact]
@@ -71,6 +87,6 @@ public class EventTests : SceneTest
         CLuaLoader.luaEnv.DoString("removePause()");
         StandIn.ApplicationPause(true);
         Until(() => CUIManager.instance.m_BottomWindow.transform.Find("downloadwidget") != null);
-        Assert.Equal("table gift, pause 1, pause 0, window downloadwidget", CLuaLoader.luaEnv.DoString("return table.concat(got, ', ')")[0]);
+        Assert.Equal("table gift, pause 0, pause 1, window downloadwidget", CLuaLoader.luaEnv.DoString("return table.concat(got, ', ')")[0]);
     }
 }

@@ -28,7 +28,7 @@ public class LuaTests : SceneTest
         Assert.True(Logged("lua awake") && Logged("lua start"));
         Frames(3);
         StandIn.ApplicationPause(true);
-        Assert.Equal("1", foreground);
+        Assert.Equal("0", foreground);
         Object.Destroy(loader.gameObject);
         Frames(1);
         Assert.True(Logged("lua ondestroy 4"));

@@ -35,7 +35,7 @@ namespace Spine.Unity
 
     public class SkeletonDataAsset : ScriptableObject
     {
-        public AtlasAssetBase[] atlasAssets = new AtlasAssetBase[1];
+        public AtlasAssetBase[] atlasAssets = new AtlasAssetBase[0];
         public TextAsset skeletonJSON;
         public float scale = 0.01f;
         public string[] fromAnimation = new string[0];
@@ -48,7 +48,7 @@ namespace Spine.Unity
         {
             var asset = CreateInstance<SkeletonDataAsset>();
             asset.skeletonJSON = skeletonDataFile;
-            asset.atlasAssets[0] = atlasAsset;
+            asset.atlasAssets = new[] { atlasAsset };
             asset.scale = scale;
             return asset;
         }

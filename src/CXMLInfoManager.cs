@@ -44,7 +44,7 @@ public class CXMLInfoManager : XMLInfoManager
     {
         foreach (XmlElement infoEle in (xmlDoc.SelectSingleNode("XmlInfo")).ChildNodes)
         {
-            if (infoEle.GetAttribute("token") != null)
+            if (infoEle.HasAttribute("token"))
             {
                 infoEle.SetAttribute("token", info);
             }
@@ -79,6 +79,7 @@ public class CXMLInfoManager : XMLInfoManager
         XmlNode root = xmlDoc.SelectSingleNode("XmlInfo");
         infoEle = xmlDoc.CreateElement("abinfo");
 
+        infoEle.SetAttribute("name", info.m_ResName);
         infoEle.SetAttribute("url", info.m_ResURL);
         infoEle.SetAttribute("md5", info.m_ResMD5);
         infoEle.SetAttribute("path", info.m_ResPath);

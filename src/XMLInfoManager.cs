@@ -5,6 +5,7 @@ using UnityEngine;
 using System.Xml;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using UnityEngine.Networking;
 
 
@@ -27,6 +28,7 @@ public class XMLInfoManager : MonoBehaviour
         var xmlDoc = new XmlDocument();
         xmlDoc.XmlResolver = null;
         xmlDoc.LoadXml(www.text);
+        www.Dispose();
         XmlNodeList nodeList = xmlDoc.LastChild.ChildNodes;
 
         action(nodeList, callback);
@@ -63,15 +65,17 @@ public class XMLInfoManager : MonoBehaviour
         string url = strFilePath() + "/" + xmlname + ".xml";
         UnityWebRequest req = UnityWebRequest.Get(url);
         yield return req.SendWebRequest();
-        while (req.isHttpError)
+        if (req.isHttpError)
         {
-            yield return null;
+            req.Dispose();
+            yield break;
         }
         while (!req.isDone)
         {
             yield return null;
         }
         string resText = req.downloadHandler.text;
+        req.Dispose();
         XmlDocument xmlDoc = new XmlDocument();
         XmlReader reader = XmlReader.Create(new StringReader(resText));
         xmlDoc.Load(reader);
@@ -193,7 +197,7 @@ public class XMLInfoManager : MonoBehaviour
         if (spos.Length != 3)
             return Vector3.zero;
 
-        return new Vector3(float.Parse(spos[0]), float.Parse(spos[1]), float.Parse(spos[2]));
+        return new Vector3(float.Parse(spos[0], CultureInfo.InvariantCulture), float.Parse(spos[1], CultureInfo.InvariantCulture), float.Parse(spos[2], CultureInfo.InvariantCulture));
     }
 
     public static void EncrtyptSaveXML(string xmlpath, Action callback = null)

@@ -340,6 +340,8 @@ public class XmlManager
     private string Encrypt(string toE)
     {
         byte[] keyArray = Encoding.UTF8.GetBytes(Key);
+        // The key is 32 characters, which is more than 32 bytes when it holds non-ASCII text.
+        Array.Resize(ref keyArray, 32);
 
         RijndaelManaged rijndaelManaged = new RijndaelManaged
         {
@@ -361,6 +363,8 @@ public class XmlManager
     private  string Decrypt(string toD)
     {
         byte[] keyArray = Encoding.UTF8.GetBytes(Key);
+        // The key is 32 characters, which is more than 32 bytes when it holds non-ASCII text.
+        Array.Resize(ref keyArray, 32);
 
         RijndaelManaged rijndaelManaged = new RijndaelManaged
         {

@@ -63,7 +63,10 @@ public class SaveTests : SceneTest
         Assert.Equal("more", fromDoc);
         Assert.Equal("1 done", fromCallback);
 
-        Assert.Equal(new Vector3(1, 2.5f, -3), xml.StringToVector3("1,2.5,-3"));
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try { Assert.Equal(new Vector3(1, 2.5f, -3), xml.StringToVector3("1,2.5,-3")); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         Assert.Equal(Vector3.zero, xml.StringToVector3("1,2"));
 
         string path = Path.Combine(Persistent, "b.xml");
@@ -73,6 +76,14 @@ public class SaveTests : SceneTest
         Assert.DoesNotContain("item", File.ReadAllText(path));
         Assert.Equal(text, XMLInfoManager.DecrtyptLoadXML(path));
         Assert.Null(XMLInfoManager.DecrtyptLoadXML(path + ".none"));
+
+        Write(Persistent, "ABXml.xml", "<XmlInfo />");
+        xml.UpdateABXMLInfo(new CResInfo { m_ResName = "ui", m_ResURL = "u1" });
+        xml.UpdateABXMLInfo(new CResInfo { m_ResName = "ui", m_ResURL = "u2" });
+        var abXml = new XmlDocument();
+        abXml.Load(Path.Combine(Persistent, "ABXml.xml"));
+        Assert.Equal(1, abXml.DocumentElement.ChildNodes.Count);
+        Assert.Equal("u2", ((XmlElement)abXml.DocumentElement.FirstChild).GetAttribute("url"));
 
         int loaded = 0;
         xml.CallBack_Event += () => loaded++;
@@ -107,5 +118,9 @@ public class SaveTests : SceneTest
         Assert.DoesNotContain("gems", File.ReadAllText(Path.Combine(Persistent, "save/secret.xml")));
         Assert.Equal(7, new XmlManager("save/secret", "key").GetInt("gems"));
         Assert.ThrowsAny<Exception>(() => new XmlManager("save/secret", "other key"));
+        var chinese = new XmlManager("save/cn", "存档密钥");
+        chinese.SetInt("gems", 8);
+        chinese.Sava();
+        Assert.Equal(8, new XmlManager("save/cn", "存档密钥").GetInt("gems"));
     }
 }

@@ -410,6 +410,7 @@ public class DownLoadManager : MonoBehaviour
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
+                useClip(null);
             }
             else
             {
@@ -437,6 +438,7 @@ public class DownLoadManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            useAb(null);
         }
         else
         {

@@ -57,9 +57,11 @@ public class HttpTests : SceneTest
     public void AnErrorStatusTakesTheErrorBranch()
     {
         m_Server.Serve("fail", "{\"code\":9}", 500);
-        bool called = false;
+        bool called = false, clip = false, bundle = false;
         m_Http.HttpPost(m_Server.Url + "fail", new Dictionary<string, string>(), "", d => called = d == null);
-        Until(() => called);
+        m_Http.LoadAudioClip(m_Server.Url + "fail", c => clip = c == null);
+        m_Http.LoadAssetBuddlle(m_Server.Url + "fail", b => bundle = b == null);
+        Until(() => called && clip && bundle);
         Assert.True(Logged("Error: HTTP/1.1 500"));
     }
 

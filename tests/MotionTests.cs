@@ -55,7 +55,7 @@ public class MotionTests : SceneTest
         var rig = new GameObject("rig").transform;
         var smoke = new GameObject("smoke").transform;
         smoke.position = new Vector3(10, 5, 0);
-        var car = Add<Auto\u0421ontroller>("car");
+        var car = Add<AutoController>("car");
         car.transform.position = new Vector3(10, 0, 0);
         car.speed = 10;
         car.camRig = rig;

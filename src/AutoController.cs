@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class AutoСontroller : MonoBehaviour
+public class AutoController : MonoBehaviour
 {
     #region Переменные
 

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 7: music and sounds through CAudioManager, with the shipped audio bundle.</summary>
+/// <summary>Music and sounds through CAudioManager, with the shipped audio bundle.</summary>
 public class AudioTests : SceneTest
 {
     readonly CAudioManager m_Audio;

@@ -2,7 +2,7 @@ using ObjectPoolSystem;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 14 and 15: buffs, and both pairs of object pools.</summary>
+/// <summary>Buffs, and both pairs of object pools.</summary>
 public class BuffPoolTests : SceneTest
 {
     [Fact]

@@ -5,7 +5,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 5: asset bundles through CABManager.</summary>
+/// <summary>Asset bundles through CABManager.</summary>
 public class BundleTests : SceneTest
 {
     static string Bundle(string text) => "<AssetBundle><TextAsset name=\"text\">" + text + "</TextAsset><GameObject name=\"" + text + "\" /></AssetBundle>";

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 8: events through EventManager and its ListenEventManager.</summary>
+/// <summary>Events through EventManager and its ListenEventManager.</summary>
 public class EventTests : SceneTest
 {
     [Fact]

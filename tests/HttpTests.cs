@@ -4,7 +4,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 9: HTTP through DownLoadManager, as CHttpManager in the scene.</summary>
+/// <summary>HTTP through DownLoadManager, as CHttpManager in the scene.</summary>
 public class HttpTests : SceneTest
 {
     readonly TestServer m_Server = new TestServer();

@@ -2,7 +2,7 @@ using UnityEngine;
 using XLua;
 using Xunit;
 
-/// <summary>Jobs 3 and 4: the Lua main started by event 10, and Lua calling C# through the generated wraps.</summary>
+/// <summary>The Lua main started by event 10, and Lua calling C# through the generated wraps.</summary>
 public class LuaTests : SceneTest
 {
     static CLuaLoader Loader()

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 16, 17 and 18: the camera follow, the parabola move and the motion scripts.</summary>
+/// <summary>The camera follow, the parabola move and the motion scripts.</summary>
 public class MotionTests : SceneTest
 {
     [Fact]

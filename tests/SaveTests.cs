@@ -4,7 +4,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 11, 12 and 13: player save data, the XML helpers and the typed save file.</summary>
+/// <summary>Player save data, the XML helpers and the typed save file.</summary>
 public class SaveTests : SceneTest
 {
     [Fact]

@@ -6,7 +6,7 @@ using System.Threading;
 using SocketNet.socket;
 using Xunit;
 
-/// <summary>Job 10: TCP packets through SockUtility and SocketClient against a listener on 127.0.0.1.</summary>
+/// <summary>TCP packets through SockUtility and SocketClient against a listener on 127.0.0.1.</summary>
 public class SocketTests
 {
     [StructLayout(LayoutKind.Sequential, Pack = 1)]

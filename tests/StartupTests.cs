@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 and 2: the startup version check, the first-run copy and the resource download, in the main scene.</summary>
+/// <summary>The startup version check, the first-run copy and the resource download, in the main scene.</summary>
 public class StartupTests : SceneTest
 {
     readonly TestServer m_Server = new TestServer();

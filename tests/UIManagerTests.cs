@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 6: UI windows through CUIManager in the main scene.</summary>
+/// <summary>UI windows through CUIManager in the main scene.</summary>
 public class UIManagerTests : SceneTest
 {
     readonly CUIManager m_UI;

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 25 and 26: UpdateResources, singletons, time stamps and the start widget.</summary>
+/// <summary>UpdateResources, singletons, time stamps and the start widget.</summary>
 public class UpdateTests : SceneTest
 {
     [Fact]

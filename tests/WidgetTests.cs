@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 19 to 24: the button effect, UI event helpers, carousel, scroll snap, text spacing and the Spine character.</summary>
+/// <summary>The button effect, UI event helpers, carousel, scroll snap, text spacing and the Spine character.</summary>
 public class WidgetTests : SceneTest
 {
     static readonly PointerEventData Pointer = new PointerEventData(null);

@@ -110,11 +110,11 @@ public class CAudioManager : MonoBehaviour
         }
         // Event 10003 drives the BGM switch and 10004 drives the sound switch, both with a bool
         // payload.
-        EventManager.instance.getSyncListenEventManager.AddListener(10003, new UserInfoChangeDelegateBool((bool b) =>
+        EventManager.instance.getSyncListenEventManager.AddListener(ListenConstCode.CHANGE_GAME_MUSIC, new UserInfoChangeDelegateBool((bool b) =>
         {
             bgmSwitch = b;
         }));
-        EventManager.instance.getSyncListenEventManager.AddListener(10004, new UserInfoChangeDelegateBool((bool b) =>
+        EventManager.instance.getSyncListenEventManager.AddListener(ListenConstCode.CHANGE_GAME_SOUND, new UserInfoChangeDelegateBool((bool b) =>
         {
             soundSwitch = b;
         }));

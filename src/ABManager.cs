@@ -67,7 +67,6 @@ public class CABManager : MonoBehaviour
         m_ABMaps = new Dictionary<string, CResInfo>();
 
         var nodelist = doc.SelectSingleNode("Info").ChildNodes;
-        int iCount = nodelist.Count;
         //遍历所有子节点
         foreach (XmlElement xe2 in nodelist) //nodelist 必须是XmlElement类型
         {
@@ -388,10 +387,9 @@ public class CABManager : MonoBehaviour
     //loadAB
     IEnumerator DownloadAB(string url, Action<string> callback)
     {
-        DirectoryInfo d11 = new DirectoryInfo(Application.persistentDataPath + "/AssetBundles/");
         string[] strArray = url.Split('/');
         string strFileName = strArray[strArray.Length - 1];
-        string path = d11 + strFileName + ".unity3d";
+        string path = Application.persistentDataPath + "/AssetBundles/" + strFileName + ".unity3d";
         if (File.Exists(path))
         {
             Debug.Log("File:" + path);
@@ -422,9 +420,6 @@ public class CABManager : MonoBehaviour
             m_nDownLoadCount++;
             while (!webRequest.isDone)
             {
-                var progress = webRequest.downloadProgress;
-                var downbyte = m_CountByte / 1024;
-                var currbyte = webRequest.downloadedBytes / 1024f;
                 m_DownLoadABInfo[url].m_CurrDownLoadByte = webRequest.downloadedBytes / 1024f;
                 yield return new WaitForEndOfFrame();
             }
@@ -515,8 +510,6 @@ public class CABManager : MonoBehaviour
 
     string strFilePath()
     {
-        string strDataPath = "";
-        strDataPath = Application.streamingAssetsPath;
         return "file://" + Application.persistentDataPath;
     }
 

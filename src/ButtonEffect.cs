@@ -93,13 +93,12 @@ public class ButtonEffect : MonoBehaviour
         // stay.
         if (trigger.triggers.Count == 0)
         {
-            trigger.triggers = new System.Collections.Generic.List<EventTrigger.Entry>();
+            trigger.triggers = new List<EventTrigger.Entry>();
         }
 
-        UnityEngine.Events.UnityAction<BaseEventData> callback = new UnityEngine.Events.UnityAction<BaseEventData>(action.Invoke);
         EventTrigger.Entry entry = new EventTrigger.Entry();
         entry.eventID = eventID;
-        entry.callback.AddListener(callback);
+        entry.callback.AddListener(action);
 
         trigger.triggers.Add(entry);
     }

@@ -449,31 +449,30 @@ public class CAudioManager : MonoBehaviour
     /// </summary>
     public static void LoadAudioClip(string name, Action<AudioClip> act, string abName)
     {
-        AudioClip go;
+        AudioClip clip;
 
-        string prefabPath = (abName);
         // The cache key is the clip name only, so clips with the same name in different bundles
         // share one cache entry.
-        if (!mAudioCache.TryGetValue(name, out go))
+        if (!mAudioCache.TryGetValue(name, out clip))
         {
-            CABManager.instance.GetAssetBundle(prefabPath, (a) =>
+            CABManager.instance.GetAssetBundle(abName, (a) =>
             {
                 if (a == null)
                 {
                     Debug.LogError(name + "获取不到。");
-                    Debug.LogError("Path 路径错误:" + prefabPath);
+                    Debug.LogError("Path 路径错误:" + abName);
                     if (act != null)
                         act(null);
 
                 }
                 else
                 {
-                    go = a.LoadAsset(name) as AudioClip;
-                    if (go != null)
+                    clip = a.LoadAsset(name) as AudioClip;
+                    if (clip != null)
                     {
-                        mAudioCache[name] = go;
+                        mAudioCache[name] = clip;
                         if (act != null)
-                            act(go);
+                            act(clip);
                     }
                 }
 
@@ -485,7 +484,7 @@ public class CAudioManager : MonoBehaviour
         else
         {
             if (act != null)
-                act(go);
+                act(clip);
         }
 
 

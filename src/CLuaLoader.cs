@@ -63,8 +63,7 @@ public class CLuaLoader : MonoBehaviour
 
     private string strFilePath()
     {
-        string Path3 = UnityEngine.Application.persistentDataPath;
-        return Path3;
+        return UnityEngine.Application.persistentDataPath;
     }
 
     // Start is called before the first frame update

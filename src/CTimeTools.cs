@@ -5,10 +5,6 @@ public class CTimeTools : MonoBehaviour {
     public static long GetTimeStamp(bool bflag = true)
     {
         System.TimeSpan ts = System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
-        long lTime;
-
-        lTime = bflag ? System.Convert.ToInt64(ts.TotalSeconds) : System.Convert.ToInt64(ts.TotalMilliseconds);
-
-        return lTime;
+        return bflag ? System.Convert.ToInt64(ts.TotalSeconds) : System.Convert.ToInt64(ts.TotalMilliseconds);
     }
 }

@@ -244,7 +244,7 @@ public class CUIManager : MonoBehaviour
         {
             //与上一个界面相同则不操作
 
-            if (window.CompareTo(CurrBWindow.name.ToString()) == 0)
+            if (window.CompareTo(CurrBWindow.name) == 0)
             {
                 return;
             }
@@ -281,7 +281,7 @@ public class CUIManager : MonoBehaviour
                     PreBWindow = CurrBWindow;
                     m_PreWindowDestroyCallback = m_CurrBWindowDestroyCallback;
                     m_CurrBWindowDestroyCallback = DestroyCallback;
-                    CreateUIWindow(window.ToString(),
+                    CreateUIWindow(window,
                         (obj) =>
                         {
                             callback?.Invoke(obj);

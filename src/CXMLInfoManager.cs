@@ -221,7 +221,7 @@ public class CXMLInfoManager : XMLInfoManager
         XmlElement infoEle;
         foreach (XmlElement v in (xmlDoc.SelectSingleNode("XmlInfo")).ChildNodes)
         {
-            if (v.GetAttribute("id") != null && id.ToString().CompareTo(v.GetAttribute("id")) == 0)
+            if (v.GetAttribute("id") != null && id.CompareTo(v.GetAttribute("id")) == 0)
             {
                 //找到id
                 v.SetAttribute(key, value);
@@ -242,7 +242,7 @@ public class CXMLInfoManager : XMLInfoManager
         XmlElement infoEle;
         foreach (XmlElement v in (xmlDoc.SelectSingleNode("XmlInfo")).ChildNodes)
         {
-            if (v.GetAttribute("type") != null && key.ToString().CompareTo(v.GetAttribute("type")) == 0)
+            if (v.GetAttribute("type") != null && key.CompareTo(v.GetAttribute("type")) == 0)
             {
                 //找到type
                 v.SetAttribute(key, value);
@@ -263,7 +263,7 @@ public class CXMLInfoManager : XMLInfoManager
         XmlElement infoEle;
         foreach (XmlElement v in (xmlDoc.SelectSingleNode("XmlInfo")).ChildNodes)
         {
-            if (v.GetAttribute("hid") != null && id.ToString().CompareTo(v.GetAttribute("hid")) == 0)
+            if (v.GetAttribute("hid") != null && id.CompareTo(v.GetAttribute("hid")) == 0)
             {
                 //找到id
                 v.SetAttribute("herolevel", level);
@@ -284,7 +284,7 @@ public class CXMLInfoManager : XMLInfoManager
         XmlElement infoEle;
         foreach (XmlElement v in (xmlDoc.SelectSingleNode("XmlInfo")).ChildNodes)
         {
-            if (v.GetAttribute("tid") != null && id.ToString().CompareTo(v.GetAttribute("tid")) == 0)
+            if (v.GetAttribute("tid") != null && id.CompareTo(v.GetAttribute("tid")) == 0)
             {
                 //找到id
                 v.SetAttribute("tid", id);

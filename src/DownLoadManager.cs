@@ -356,8 +356,7 @@ public class DownLoadManager : MonoBehaviour
             yield break;
         }
 
-        string uri = url;
-        UnityWebRequest www = new UnityWebRequest(uri);
+        UnityWebRequest www = new UnityWebRequest(url);
         www.SendWebRequest();
         while (!www.isDone)
         {
@@ -430,8 +429,7 @@ public class DownLoadManager : MonoBehaviour
             yield break;
         }
 
-        string uri = url;
-        UnityWebRequest www = new UnityWebRequest(uri);
+        UnityWebRequest www = new UnityWebRequest(url);
         DownloadHandlerAssetBundle handler = new DownloadHandlerAssetBundle(www.url, 0);
         www.downloadHandler = handler;
         yield return www.SendWebRequest();

@@ -38,8 +38,6 @@ public class EventTriggerManager : MonoBehaviour
     {
         // Only the first contact point is reported; a collision with no contacts would throw here.
         ContactPoint contact = other.contacts[0];
-        Quaternion rotation2 = Quaternion.FromToRotation(Vector3.up, contact.normal);
-       
         Vector3 position = contact.point;
         if (m_CollisionEnterCallback != null)
         {

@@ -165,7 +165,7 @@ public class ResourcesManager : MonoBehaviour {
     private void CompareVersionInfo()
     {
         Debug.Log("----CompareVersionInfo----m_Version:" + m_Version + "m_ServerVersion:" + m_ServerVersion);
-        bool isCompare = m_Version.CompareTo(m_ServerVersion) == 0 ? true : false;
+        bool isCompare = m_Version.CompareTo(m_ServerVersion) == 0;
         m_isVesion = isCompare;
         Debug.Log("is the same version："+ isCompare.ToString());
         if (isCompare)//相同版本
@@ -317,8 +317,7 @@ public class ResourcesManager : MonoBehaviour {
             {//表示是一个资源信息        
                 string strID = xe.GetAttribute("id");//提取资源信息
                 resinfo.id = strID;
-                string stlevelr = xe.GetAttribute("level");
-                resinfo.level = int.Parse(stlevelr);
+                resinfo.level = int.Parse(xe.GetAttribute("level"));
                 resinfo.time = xe.GetAttribute("time");
                 if (!m_TerritoryInfoMaps.ContainsKey(resinfo.id))
                 {
@@ -353,12 +352,10 @@ public class ResourcesManager : MonoBehaviour {
         {
             if ((xe.GetAttribute("tid")).Length > 0)
             {//表示是一个资源信息    
-                string id = "";
                 string strID = xe.GetAttribute("tid");//提取资源信息
-                id = strID;
                 if (!m_TerritoryUnLockMaps.ContainsKey(strID))
                 {
-                    m_TerritoryUnLockMaps.Add(id, id);
+                    m_TerritoryUnLockMaps.Add(strID, strID);
                 }
             }
         }
@@ -505,7 +502,6 @@ public class ResourcesManager : MonoBehaviour {
     {
         Debug.Log("----解析本地资源信息");
         XmlNodeList xnl = doc.SelectSingleNode("Info").ChildNodes;
-        int respathcount = xnl.Count;
         foreach (XmlElement xe in xnl)
         {
             CResInfo resinfo = new CResInfo();
@@ -579,7 +575,6 @@ public class ResourcesManager : MonoBehaviour {
     void ResloveGameInfo(XmlDocument doc)
     {
         XmlNodeList xnl = doc.SelectSingleNode("Info").ChildNodes;
-        int respathcount = xnl.Count;
         foreach (XmlElement xe in xnl)
         {
             CResInfo resinfo = new CResInfo();
@@ -596,7 +591,6 @@ public class ResourcesManager : MonoBehaviour {
     {
         Debug.Log("------ResloveNewResInfo");
         XmlNodeList xnl = doc.SelectSingleNode("Info").ChildNodes;
-        int respathcount = xnl.Count;
         foreach (XmlElement xe in xnl)
         {
             CResInfo resinfo = new CResInfo();
@@ -676,16 +670,11 @@ public class ResourcesManager : MonoBehaviour {
             m_DownLoadABInfo[resinfo.m_ResPath].m_CountByte = m_CountByte / 1024;
             while (!webRequest.isDone)
             {
-                float currPercent = webRequest.downloadProgress;
-                float totalLength = m_CountByte / 1024;
-                float currLength = webRequest.downloadedBytes / 1024f;
                 m_DownLoadABInfo[resinfo.m_ResPath].m_CurrDownLoadByte = webRequest.downloadedBytes / 1024f;
                 yield return new WaitForEndOfFrame();
             }
-            byte[] results = webRequest.downloadHandler.data;
             if (webRequest.isDone && !webRequest.isNetworkError && !webRequest.isHttpError)
             {
-                results = webRequest.downloadHandler.data;
                 Stream sw = new FileInfo(respath).Create();
                 sw.Write(webRequest.downloadHandler.data, 0, webRequest.downloadHandler.data.Length);
                 sw.Flush();
@@ -708,9 +697,6 @@ public class ResourcesManager : MonoBehaviour {
             yield break;
         }
         String respath = Application.streamingAssetsPath + "/" + path;
-#if UNITY_EDITOR
-        respath = Application.streamingAssetsPath + "/" + path;
-#endif
         string[] files = path.Split('/');
         int filecount = files.Length;
         if (filecount > 1)
@@ -736,10 +722,8 @@ public class ResourcesManager : MonoBehaviour {
             {
                 yield return new WaitForEndOfFrame();
             }
-            byte[] results = webRequest.downloadHandler.data;
             if (webRequest.isDone)
             {
-                results = webRequest.downloadHandler.data;
                 Stream sw = new FileInfo(savepath).Create();
                 sw.Write(webRequest.downloadHandler.data, 0, webRequest.downloadHandler.data.Length);
                 sw.Flush();
@@ -797,13 +781,11 @@ public class ResourcesManager : MonoBehaviour {
     }
     string strFilePath()
     {
-        string m_strDataPath = Application.dataPath;
         return "file://" + Application.persistentDataPath;
     }
     string strDownloadPath()
     {
      
-        string m_strDataPath = Application.dataPath;
         return Application.persistentDataPath;
         // 设置asset保存地址
     }

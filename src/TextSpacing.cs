@@ -27,7 +27,6 @@ public class TextSpacing : BaseMeshEffect
 
         List<UIVertex> vertexList = new List<UIVertex>();
         vh.GetUIVertexStream(vertexList);
-        int lenth = vh.currentIndexCount;
         // Assumes every character gives 6 stream vertices. Each line except the last also counts
         // its newline as one character.
         string[] _text = _txt.text.Split('\n');
@@ -77,7 +76,6 @@ public class TextSpacing : BaseMeshEffect
                 }
             }
         }
-        return;
     }
 }
 public class Line

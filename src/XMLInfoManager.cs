@@ -205,9 +205,8 @@ public class XMLInfoManager : MonoBehaviour
         StreamReader sr = File.OpenText(xmlpath);
         string data = sr.ReadToEnd();
         sr.Close();
-        string data2 = Encrypt(data);
         StreamWriter st = File.CreateText(xmlpath);
-        st.Write(data2);
+        st.Write(Encrypt(data));
         st.Close();
         if (callback != null)
         {
@@ -217,15 +216,13 @@ public class XMLInfoManager : MonoBehaviour
 
     public static string DecrtyptLoadXML(string xmlpath)
     {
-        string durgParticlePath = xmlpath;
-        if (hasFile(durgParticlePath))
+        if (hasFile(xmlpath))
         {
-            StreamReader sr = File.OpenText(durgParticlePath);
+            StreamReader sr = File.OpenText(xmlpath);
             string data = sr.ReadToEnd();
             sr.Close();
 
-            string data2 = Decrypt(data);
-            return data2;
+            return Decrypt(data);
         }
         return null;
     }

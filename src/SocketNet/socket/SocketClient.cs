@@ -328,7 +328,7 @@ namespace SocketNet.socket
             try
             {
                 // A blocking send that runs on the send thread while the state lock is held.
-                socket.Send(buffer, (int)size, SocketFlags.None);
+                socket.Send(buffer, size, SocketFlags.None);
             }
             catch
             {

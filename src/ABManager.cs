@@ -68,20 +68,20 @@ public class CABManager : MonoBehaviour
 
         var nodelist = doc.SelectSingleNode("Info").ChildNodes;
         //遍历所有子节点
-        foreach (XmlElement xe2 in nodelist) //nodelist 必须是XmlElement类型
+        foreach (XmlElement xe in nodelist) //nodelist 必须是XmlElement类型
         {
-            if (xe2.HasAttribute("version"))
+            if (xe.HasAttribute("version"))
             {
-                var strPath = xe2.GetAttribute("path");
+                var strPath = xe.GetAttribute("path");
                 string[] strPathArray = strPath.Split('.');
                 var strExtension = strPathArray[strPathArray.Length - 1];
                 if ((strExtension.CompareTo("unity3d")) != 0)
                     continue;
                 CResInfo info = new CResInfo();
-                info.m_ResName = xe2.GetAttribute("name");
-                info.m_ResPath = xe2.GetAttribute("path");
-                info.m_ResURL = xe2.GetAttribute("url");
-                info.m_ResMD5 = xe2.GetAttribute("md5");
+                info.m_ResName = xe.GetAttribute("name");
+                info.m_ResPath = xe.GetAttribute("path");
+                info.m_ResURL = xe.GetAttribute("url");
+                info.m_ResMD5 = xe.GetAttribute("md5");
 
 
                 if (m_ABMaps.ContainsKey(info.m_ResName))

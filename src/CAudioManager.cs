@@ -492,13 +492,13 @@ public class CAudioManager : MonoBehaviour
     #endregion
     public void Update()
     {
-        UpdatePlaySstatus();
+        UpdatePlayStatus();
     }
     /// <summary>
     /// Detects the frame on which BGM goes from playing to not playing and treats that as the end
     /// of the track.
     /// </summary>
-    void UpdatePlaySstatus()
+    void UpdatePlayStatus()
     {
         if (_lastPlayStatus == true)
         {

@@ -47,16 +47,16 @@ public class CMoveManager : MonoBehaviour
         isMove = true;
     }
 
-    public void TargetRot(float currF, float m_xSpeed, GameObject target)
+    public void TargetRot(float currF, float rotSpeed, GameObject target)
     {
         // The same value is used as a negative y and z rotation step in degrees, which is applied
         // once per physics step.
-        m_rot = new Vector3(currF, -m_xSpeed, -m_xSpeed);
+        m_rot = new Vector3(currF, -rotSpeed, -rotSpeed);
         m_RotTarget = target;
         isRot = true;
     }
 
-    IEnumerator WatiForRot()
+    IEnumerator WaitForRot()
     {
         yield return new WaitForSeconds(0.1f);
         isRot = true;

@@ -112,7 +112,7 @@ public class CUIManager : MonoBehaviour
 
     void OnDestroy()
     {
-        ReMoveEventListener();
+        RemoveEventListener();
     }
 
     #region 界面监听
@@ -127,7 +127,7 @@ public class CUIManager : MonoBehaviour
     /// <summary>
     /// 移除监听
     /// </summary>
-    private void ReMoveEventListener()
+    private void RemoveEventListener()
     {
 
     }

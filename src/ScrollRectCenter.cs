@@ -14,7 +14,7 @@ public class ScrollRectCenter : MonoBehaviour, IDragHandler, IEndDragHandler
     public float itemHeight = 345f;
     private float m_EndScrV;
     private float allWidth;
-    private float allHeigh;
+    private float allHeight;
     float[] m_ItemsScrV;
     bool isCenter;
     float m_targetvalue;
@@ -35,8 +35,8 @@ public class ScrollRectCenter : MonoBehaviour, IDragHandler, IEndDragHandler
             }
         }
         // Height comes from m_RectItems.Count, not m_ItemCount, e.g. 3 items at 345 give 1035.
-        allHeigh = m_RectItems.Count * itemHeight;
-        m_GridLayoutGroup.sizeDelta = new Vector2(itemWidth, allHeigh);
+        allHeight = m_RectItems.Count * itemHeight;
+        m_GridLayoutGroup.sizeDelta = new Vector2(itemWidth, allHeight);
         m_Scrollbar.onValueChanged.AddListener(SliderChange);
 
     }

@@ -19,7 +19,7 @@ public class UpdateResources : MonoBehaviour {
     //本地版本号集合
     private Dictionary<string, string> localVersion;
     //服务器版本号集合
-    private Dictionary<string, string> serverVerasion;
+    private Dictionary<string, string> serverVersion;
     //需要下载的文件
     private List<string> needDownLoadRes;
 
@@ -29,7 +29,7 @@ public class UpdateResources : MonoBehaviour {
     private void Awake()
     {
         localVersion = new Dictionary<string, string>();
-        serverVerasion = new Dictionary<string, string>();
+        serverVersion = new Dictionary<string, string>();
         needDownLoadRes = new List<string>();
         IsUpdate = false;
     }
@@ -46,7 +46,7 @@ public class UpdateResources : MonoBehaviour {
             {
                 Debug.Log(SERVER_RES_URL + VERSION_FILE);
                 //记录服务器文件版本号
-                StoreVersionFile(serverversion.downloadHandler.text, serverVerasion);
+                StoreVersionFile(serverversion.downloadHandler.text, serverVersion);
                 //然后比较版本号记录，找出需要下载的文件，并下载
                 CompareVersion();
                 //下载文件
@@ -107,7 +107,7 @@ public class UpdateResources : MonoBehaviour {
     //比对文件是否需要下载
     private void CompareVersion()
     {
-        foreach (KeyValuePair<string, string> pair in serverVerasion)
+        foreach (KeyValuePair<string, string> pair in serverVersion)
         {
             //记录集中不存在该文件，表明是新的，需要下载
             if (!localVersion.ContainsKey(pair.Key))
@@ -140,7 +140,7 @@ public class UpdateResources : MonoBehaviour {
 
         StringBuilder sb = new StringBuilder();
         //拼接数据
-        foreach (KeyValuePair<string, string> pair in serverVerasion)
+        foreach (KeyValuePair<string, string> pair in serverVersion)
         {
             sb.Append(pair.Key).Append(",").Append(pair.Value).Append("\n");
         }

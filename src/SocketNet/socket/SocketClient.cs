@@ -104,7 +104,7 @@ namespace SocketNet.socket
         //------------------------------------------------------------------------------
         public void Connect()
         {
-            AnsycConnect();
+            AsyncConnect();
         }
 
         //------------------------------------------------------------------------------
@@ -124,10 +124,10 @@ namespace SocketNet.socket
         }
 
         //------------------------------------------------------------------------------
-        // Name: AnsycConnect() 
+        // Name: AsyncConnect() 
         // Desc: 서버 연결 쓰레드 시작
         //------------------------------------------------------------------------------
-        private void AnsycConnect()
+        private void AsyncConnect()
         {
             // A background thread does not keep the process alive on exit.
             conThread = new Thread(SockAsyncConnect);
@@ -136,7 +136,7 @@ namespace SocketNet.socket
         }
 
         //------------------------------------------------------------------------------
-        // Name: SockAsyncConnnect() 
+        // Name: SockAsyncConnect() 
         // Desc: 서버 연결
         //------------------------------------------------------------------------------
         private void SockAsyncConnect()
@@ -196,7 +196,7 @@ namespace SocketNet.socket
                     IsConnectionSuccessful = true;
                 }
                 // A new receive thread and send thread start for every successful connection.
-                receiveThread = new Thread(ReceiveSorket);
+                receiveThread = new Thread(ReceiveSocket);
                 receiveThread.IsBackground = true;
                 receiveThread.Start();
 
@@ -219,10 +219,10 @@ namespace SocketNet.socket
         }
 
         //------------------------------------------------------------------------------
-        // Name: ReceiveSorket() 
+        // Name: ReceiveSocket() 
         // Desc: 수신 Thread 시작
         //------------------------------------------------------------------------------
-        private void ReceiveSorket()
+        private void ReceiveSocket()
         {
             // Only one BeginReceive is outstanding at a time. The callback re-arms it after
             // copying, so state.buffer is not overwritten first.
@@ -261,7 +261,7 @@ namespace SocketNet.socket
                     // Bytes are stored raw. Packet boundaries are found later by ParsePackets.
                     m_recvBuffer.Write(so.buffer, bytesRead);
 
-                    ReceiveSorket();
+                    ReceiveSocket();
                 }
                 else
                     client.Close();
